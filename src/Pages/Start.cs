@@ -1,0 +1,119 @@
+using Ixriren.HumanResources.GotoPayroll.Engines;
+using Ixriren.HumanResources.GotoPayroll.Entities;
+using Ixriren.HumanResources.GotoPayroll.Helpers;
+using Ixriren.HumanResources.GotoPayroll.Properties;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Ixriren.HumanResources.GotoPayroll.Pages
+{
+    public class Start : PageBase
+    {
+        private System.ComponentModel.IContainer components;
+        private WebBrowser richTextBox1;
+        private Panel pictureBox2;
+        private Panel panel1;
+        private Panel panel3;
+
+        public Start(Context context, INavigator navigator): base(context, navigator)
+        {
+            this.InitializeComponent();
+            // The start page HTML comes from the StartPage resource.
+            this.richTextBox1.DocumentText = Resources.StartPage;
+            this.richTextBox1.Navigating += RichTextBox1_Navigating;
+        }
+
+        /// <summary>
+        /// Every navigation inside the embedded browser is cancelled and its URL is handed to
+        /// Process.Start. Links therefore open outside the wizard, and the start page stays on
+        /// screen.
+        /// </summary>
+        private void RichTextBox1_Navigating(object sender, WebBrowserNavigatingEventArgs e)
+        {
+            e.Cancel = true;
+            System.Diagnostics.Process.Start(e.Url.AbsoluteUri);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows Form Designer generated code
+
+        private void InitializeComponent()
+        {
+            this.panel1 = new System.Windows.Forms.Panel();
+            this.richTextBox1 = new System.Windows.Forms.WebBrowser();
+            this.pictureBox2 = new System.Windows.Forms.Panel();
+            this.panel3 = new System.Windows.Forms.Panel();
+            this.panel1.SuspendLayout();
+            this.pictureBox2.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // panel1
+            // 
+            this.panel1.Controls.Add(this.richTextBox1);
+            this.panel1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.panel1.Location = new System.Drawing.Point(260, 0);
+            this.panel1.Name = "panel1";
+            this.panel1.Padding = new System.Windows.Forms.Padding(8);
+            this.panel1.Size = new System.Drawing.Size(610, 736);
+            this.panel1.TabIndex = 22;
+            // 
+            // richTextBox1
+            // 
+            this.richTextBox1.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right)));
+            this.richTextBox1.Location = new System.Drawing.Point(11, 8);
+            this.richTextBox1.Name = "richTextBox1";
+            this.richTextBox1.Size = new System.Drawing.Size(591, 720);
+            this.richTextBox1.TabIndex = 16;
+            // 
+            // pictureBox2
+            // 
+            this.pictureBox2.BackColor = System.Drawing.Color.FromArgb(0, 54, 202);
+            this.pictureBox2.BackgroundImage = Resources.banner_lateral_top;
+            this.pictureBox2.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
+            this.pictureBox2.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.pictureBox2.Controls.Add(this.panel3);
+            this.pictureBox2.Dock = System.Windows.Forms.DockStyle.Left;
+            this.pictureBox2.Location = new System.Drawing.Point(0, 0);
+            this.pictureBox2.Margin = new System.Windows.Forms.Padding(0);
+            this.pictureBox2.Name = "pictureBox2";
+            this.pictureBox2.Size = new System.Drawing.Size(260, 736);
+            this.pictureBox2.TabIndex = 20;
+            // 
+            // panel3
+            // 
+            this.panel3.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
+            this.panel3.BackColor = System.Drawing.Color.Transparent;
+            this.panel3.BackgroundImage = Resources.product_menu_logo;
+            this.panel3.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
+            this.panel3.Location = new System.Drawing.Point(54, 661);
+            this.panel3.Name = "panel3";
+            this.panel3.Size = new System.Drawing.Size(150, 60);
+            this.panel3.TabIndex = 1;
+            // 
+            // Start
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.Controls.Add(this.panel1);
+            this.Controls.Add(this.pictureBox2);
+            this.Name = "Start";
+            this.Size = new System.Drawing.Size(870, 736);
+            this.panel1.ResumeLayout(false);
+            this.pictureBox2.ResumeLayout(false);
+            this.ResumeLayout(false);
+
+        }
+
+        #endregion
+    }
+}
