@@ -66,6 +66,13 @@ namespace Ixriren.HumanResources.GotoPayroll
                     throw new ArgumentException(nameof(prefix));
             }
 
+            // These variables, where set, replace the chosen environment's addresses and client.
+            Environment.ProductBaseAddress = System.Environment.GetEnvironmentVariable("GOTOPAYROLL_PRODUCT_ADDRESS") ?? Environment.ProductBaseAddress;
+            Environment.AppsBaseAddress = System.Environment.GetEnvironmentVariable("GOTOPAYROLL_APPS_ADDRESS") ?? Environment.AppsBaseAddress;
+            Environment.IdentityServerBaseAddress = System.Environment.GetEnvironmentVariable("GOTOPAYROLL_IDENTITY_ADDRESS") ?? Environment.IdentityServerBaseAddress;
+            Environment.ClientID = System.Environment.GetEnvironmentVariable("GOTOPAYROLL_CLIENT_ID") ?? Environment.ClientID;
+            Environment.ClientSecret = System.Environment.GetEnvironmentVariable("GOTOPAYROLL_CLIENT_SECRET") ?? Environment.ClientSecret;
+
             // A null argument keeps the environment default, so passing nothing leaves Parallel
             // true and ParallelItems 5.
             Environment.Parallel = parallel ?? Environment.Parallel;

@@ -28,7 +28,7 @@ namespace Ixriren.HumanResources.GotoPayroll
         /// address always ends with $inlinecount=allpages, e.g. "svc/" with "$select=a" gives
         /// "svc/odata?$select=a&amp;$inlinecount=allpages".
         /// </summary>
-        public static string OdataUrl(string service, string selectFields, string filterFields, params string[] otherFields)
+        public static string OdataUrl(string service, string selectFields, string filterFields = null, params string[] otherFields)
         {
             if (string.IsNullOrWhiteSpace(service))
             {

@@ -57,7 +57,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         /// A null subscription leaves the endpoint unchanged, so it resolves against the base
         /// address as given.
         /// </summary>
-        public async Task<T> GetAsync<T>(string endpoint, Subscription subscription, CancellationToken cancellationToken)
+        public async Task<T> GetAsync<T>(string endpoint, Subscription subscription, CancellationToken cancellationToken = default)
         {
             await Authentication.AuthenticationRequiredAsync();
 

@@ -141,7 +141,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         /// succeeded, together with a log line. A null message means nothing was done. Exceptions
         /// are caught and turned into a failed result, so the caller only needs to check the tuple.
         /// </summary>
-        internal async Task<(bool result, string message)> ImportDependencyAsync(string key, MappItems dependancy, CancellationToken cancellation, params (string key, object Value)[] attributes)
+        internal async Task<(bool Success, string Message)> ImportDependencyAsync(string key, MappItems dependancy, CancellationToken cancellation, params (string key, object Value)[] attributes)
         {
             // An empty key means there is nothing to import, and this counts as success with no
             // message.
@@ -189,7 +189,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                         // When the item exists in the data loader catalogue, it is imported by
                         // description and target code with no body. A 404 falls through to the
                         // generic POST below, and any other failure goes to the outer catch.
-                        _ = await Connector.PostAsync<Dictionary<string, object>>(
+                        await Connector.PostAsync<Dictionary<string, object>>(
                             string.Format("peopleCore/dataLoaders/importItem/{0}/{1}?company={2}", dependancy.Description, mappedItem.To, Parameters.TargetRoseCompany.Codigo),
                             Subscription,
                             null,
@@ -232,7 +232,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                     }
                 }
 
-                _ = await Connector.PostAsync<Dictionary<string, object>>(
+                await Connector.PostAsync<Dictionary<string, object>>(
                     dependancy.BaseService,
                     Subscription,
                     parameters,

@@ -1,9 +1,3 @@
-using Ixriren.HumanResources.GotoPayroll.DAO.Platform;
-using Ixriren.HumanResources.GotoPayroll.DAO.Processing;
-using Ixriren.HumanResources.GotoPayroll.Entities.Platform;
-using Ixriren.HumanResources.GotoPayroll.Entities.Processing.Json;
-using Ixriren.HumanResources.GotoPayroll.Security;
-using Ixriren.HumanResources.GotoPayroll.Services;
 using System.ComponentModel;
 using System.Data.SqlTypes;
 using Ixriren.HumanResources.GotoPayroll.Entities.Payroll;

@@ -241,7 +241,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 var endDateString = endDate == null ? string.Empty : $"&endDate={(plan.EndDate ?? plan.EstimatedEndDate).Value.ToString("yyyy-MM-dd")}";
                 // An unknown contract type maps to 0, which leads to a normal renewal.
                 var _nextType = ContractTypes.FirstOrDefault(e => e.ContractTypeKey == nextStage.ContractType)?.TypeContract ?? 0;
-                if (_nextType == TypeContractEnumeration.Acquisition)
+                if (_nextType == TypeContractEnumeration.Permanent)
                 {
                     type = "contractMakePermanent";
                 }

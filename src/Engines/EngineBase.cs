@@ -2,8 +2,6 @@ using Ixriren.HumanResources.GotoPayroll.Attributes;
 using Ixriren.HumanResources.GotoPayroll.Entities;
 using Ixriren.HumanResources.GotoPayroll.Entities.Enums;
 using Ixriren.HumanResources.GotoPayroll.Entities.Payroll;
-using Ixriren.HumanResources.GotoPayroll.Entities.References;
-using Ixriren.HumanResources.GotoPayroll.Utils;
 
 using System;
 using System.Collections.Generic;
@@ -320,7 +318,7 @@ ORDER BY Codigo");
         /// Fills DefaultMappData rather than MappData, with at most one row: the calendar set in
         /// the general parameters.
         /// </summary>
-        internal MappItems GetDefaultCalendar(Context context, ProgressChangedEventHandler p, CancelEventArgs a)
+        internal MappItems GetDefaultCalendar(Context context, ProgressChangedEventHandler p = null, CancelEventArgs a = null)
         {
             return GetMappItemsFromSQL(context.DefaultMappData.Calendars, context, p, a,
                 $@"SELECT TOP 1 Codigo = LTRIM(RTRIM(CT.Calendario)), Descricao, Destino = LTRIM(RTRIM(CT.Calendario)) FROM ParametrosBAS PB INNER JOIN BAS_CalendariosTrabalho CT ON PB.CalendarioTrabalho = CT.CalendarioTrabalho");
@@ -685,7 +683,7 @@ ORDER BY Codigo"
         /// <summary>
         /// Fills DefaultMappData with the establishments flagged as head office (Sede = 1).
         /// </summary>
-        public virtual MappItems GetWorkLocationSede(Context context, ProgressChangedEventHandler progressDispatcher, CancelEventArgs cancelObject)
+        public virtual MappItems GetWorkLocationSede(Context context, ProgressChangedEventHandler progressDispatcher = null, CancelEventArgs cancelObject = null)
         {
             return GetMappItemsFromSQL(context.DefaultMappData.WorkLocations, context, progressDispatcher, cancelObject,
                 @"SELECT Codigo = RTRIM(LTRIM(Estabelecimento)), Descricao = Nome, Destino = RTRIM(LTRIM(Estabelecimento)) FROM Estabelecimentos WITH (NOLOCK) WHERE Sede = 1");
@@ -792,7 +790,7 @@ ORDER BY Codigo");
         /// </summary>
         internal BindingList<VacationResource> GetVacations(Context context, ProgressChangedEventHandler p, CancelEventArgs a)
         {
-            return GetEntityData((row, c) => new VacationResource()
+            return AbsenceValidator.GroupConsecutiveDates(GetEntityData((row, c) => new VacationResource()
             {
                 Contract = context.FindContract(SafeType<string>(row["EmployeeKey"])),
                 AbsenceType = SafeType<string>(row["AbsenceType"]),
@@ -803,7 +801,7 @@ ORDER BY Codigo");
                 Percentage = Math.Round(SafeType<decimal?>(row["Percentage"]) ?? 0M, 2),
                 Unit = SafeType<UnitEnumeration>(row["Unit"]),
                 Remarks = SafeType<string>(row["Remarks"]),
-            }, context, Helper.QueryVacations, p, a).GroupConsecutiveDates();
+            }, context, Helper.QueryVacations, p, a));
         }
 
         private AbsenceResource AbsenceMapper(DataRow row, Context context)

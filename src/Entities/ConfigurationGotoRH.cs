@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
-using Ixriren.HumanResources.GotoPayroll.Controls;
 using Ixriren.HumanResources.GotoPayroll.Engines;
 using Ixriren.HumanResources.GotoPayroll.Entities;
 using Ixriren.HumanResources.GotoPayroll.Properties;

@@ -1,5 +1,3 @@
-using DevExpress.Utils;
-using DevExpress.XtraEditors.Mask;
 using Newtonsoft.Json;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;

@@ -1,4 +1,3 @@
-using Primavera.CompositionAPI.DialogForms;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using Ixriren.HumanResources.GotoPayroll.Engines;
 using Ixriren.HumanResources.GotoPayroll.Entities;
 using Ixriren.HumanResources.GotoPayroll.Entities.Payroll;
 using Newtonsoft.Json.Linq;
-using Ixriren.HumanResources.GotoPayroll.FileData;
 
 namespace Ixriren.HumanResources.GotoPayroll.Pages
 {

@@ -1,4 +1,3 @@
-using Ixriren.HumanResources.GotoPayroll.Localization;
 using Ixriren.HumanResources.GotoPayroll.Properties;
 using Newtonsoft.Json;
 using System;

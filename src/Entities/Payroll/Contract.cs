@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Drawing.Design;
 using System.Xml.Serialization;
-using MappItemAttribute = Ixriren.HumanResources.GotoPayroll.Helpers.MappItemAttribute;
+using MappItemAttribute = Ixriren.HumanResources.GotoPayroll.MappItemAttribute;
 
 namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Xml.Serialization;
-using Ixriren.HumanResources.GotoPayroll.Entities.Primavera;
 using Newtonsoft.Json;
 
 namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll

@@ -1,5 +1,4 @@
 using Ixriren.HumanResources.GotoPayroll.Converters;
-using Ixriren.HumanResources.GotoPayroll.Localization;
 using Ixriren.HumanResources.GotoPayroll.Properties;
 using Newtonsoft.Json;
 using System;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
-using Ixriren.HumanResources.GotoPayroll.Business;
 using Ixriren.HumanResources.GotoPayroll.Properties;
 using Newtonsoft.Json;
 
@@ -169,7 +168,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
     [Required(ErrorMessageResourceType = typeof(Resources), ErrorMessageResourceName = "RES_FieldRequiredValidation")]
     [DisplayName("Natureza Remuneração")]
     [Category("Acumulados")]
-    [MappItem(nameof(Entities.Payroll.EarningNatures))]
+    [MappItem(nameof(Mapp.EarningNatures))]
     public string EarningNature
     {
       get { return _earningNature; }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Xml.Serialization;
-using Ixriren.HumanResources.GotoPayroll.Business;
 using Ixriren.HumanResources.GotoPayroll.Helpers;
 using Ixriren.HumanResources.GotoPayroll.Properties;
 using Newtonsoft.Json;
@@ -126,7 +125,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
     /// <summary>
     /// Dedução
     /// </summary>
-    [MappItem(nameof(Entities.Payroll.Deductions))]
+    [MappItem(nameof(Mapp.Deductions))]
     [Required(ErrorMessageResourceType = typeof(Resources), ErrorMessageResourceName = "RES_FieldRequiredValidation")]
     [DisplayName("Dedução")]
     [Key]

@@ -4,7 +4,6 @@ using Ixriren.HumanResources.GotoPayroll.Properties;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using HRIS.Entities.MassImport;
 using DataAnnotations = System.ComponentModel.DataAnnotations;
 
 namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
@@ -160,7 +159,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         private string _electronicMail;
         [DisplayName("Email")]
         [MaxLength(100, ErrorMessage = "O EMail deverá ter no máximo 100 caracteres.")]
-        [EmailAddress]
+        [DataAnnotations.EmailAddress]
         [Category("Informação Pessoal")]
         public string ElectronicMail
         {

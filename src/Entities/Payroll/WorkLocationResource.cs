@@ -1,4 +1,3 @@
-using Ixriren.HumanResources.GotoPayroll.Localization;
 using Newtonsoft.Json;
 
 namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
