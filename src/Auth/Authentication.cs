@@ -165,9 +165,17 @@ namespace Ixriren.HumanResources.GotoPayroll.Auth
                 var authDetails = JsonConvert.DeserializeObject<DeviceAuthorizationResponse>(await response.Content.ReadAsStringAsync());
                 // Opens the verification page with the code already filled in using the default
                 // browser; the user signs in there while this side polls.
-                Process.Start(
-                    new ProcessStartInfo(authDetails!.VerificationUriComplete) { UseShellExecute = true }
-                );
+                try
+                {
+                    Process.Start(
+                        new ProcessStartInfo(authDetails!.VerificationUriComplete) { UseShellExecute = true }
+                    );
+                }
+                // Mono's shell execute cannot hand a URL on under Linux; xdg-open does.
+                catch (System.ComponentModel.Win32Exception) when (Environment.OSVersion.Platform == PlatformID.Unix)
+                {
+                    Process.Start("xdg-open", $"\"{authDetails.VerificationUriComplete}\"");
+                }
                  return authDetails;
             }
 

@@ -75,7 +75,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         /// Returns true on any success status and false on 404. Other failures go to
         /// RequestException before false is returned.
         /// </summary>
-        public async Task<bool> ExistsAsync(string endpoint, Subscription subscription, CancellationToken cancellationToken)
+        public async Task<bool> ExistsAsync(string endpoint, Subscription subscription, CancellationToken cancellationToken, bool retry = true)
         {
             await Authentication.AuthenticationRequiredAsync();
 
@@ -104,9 +104,10 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                     {
                         if (!httpResponse.IsSuccessStatusCode)
                         {
-                            if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
+                            // A refused token is retried once with the same request.
+                            if (httpResponse.StatusCode == HttpStatusCode.Unauthorized && retry)
                             {
-                                return await ExistsAsync(endpoint, subscription, cancellationToken);
+                                return await ExistsAsync(endpoint, null, cancellationToken, false);
                             }
 
                             // A missing resource is a normal "does not exist" answer, not an
@@ -130,7 +131,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         /// Sends the value as camel-cased JSON with null properties left out. A null value sends a
         /// request with no body.
         /// </summary>
-        public async Task PutAsync<T>(string endpoint, Subscription subscription, T value, CancellationToken cancellationToken)
+        public async Task PutAsync<T>(string endpoint, Subscription subscription, T value, CancellationToken cancellationToken, bool retry = true)
         {
             await Authentication.AuthenticationRequiredAsync();
 
@@ -171,9 +172,10 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                     {
                         if (!httpResponse.IsSuccessStatusCode)
                         {
-                            if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
+                            if (httpResponse.StatusCode == HttpStatusCode.Unauthorized && retry)
                             {
-                                await PutAsync<T>(endpoint, subscription, value, cancellationToken);
+                                await PutAsync<T>(endpoint, null, value, cancellationToken, false);
+                                return;
                             }
 
                             RequestException.HandleRequestException(httpResponse);
@@ -190,7 +192,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         /// <summary>
         /// Same shape as PutAsync, with the POST verb.
         /// </summary>
-        public async Task PostAsync<T>(string endpoint, Subscription subscription, T value, CancellationToken cancellationToken)
+        public async Task PostAsync<T>(string endpoint, Subscription subscription, T value, CancellationToken cancellationToken, bool retry = true)
         {
             await Authentication.AuthenticationRequiredAsync();
 
@@ -227,9 +229,10 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                     {
                         if (!httpResponse.IsSuccessStatusCode)
                         {
-                            if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
+                            if (httpResponse.StatusCode == HttpStatusCode.Unauthorized && retry)
                             {
-                                await PostAsync<T>(endpoint, subscription, value, cancellationToken);
+                                await PostAsync<T>(endpoint, null, value, cancellationToken, false);
+                                return;
                             }
 
                             RequestException.HandleRequestException(httpResponse);
@@ -246,7 +249,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         /// Returns true when the delete succeeds and false on 404. A missing record therefore
         /// counts as nothing deleted rather than as an error.
         /// </summary>
-        public async Task<bool> DeleteAsync(string endpoint, Subscription subscription, CancellationToken cancellationToken)
+        public async Task<bool> DeleteAsync(string endpoint, Subscription subscription, CancellationToken cancellationToken, bool retry = true)
         {
             await Authentication.AuthenticationRequiredAsync();
 
@@ -272,9 +275,9 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                     {
                         if (!httpResponse.IsSuccessStatusCode)
                         {
-                            if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
+                            if (httpResponse.StatusCode == HttpStatusCode.Unauthorized && retry)
                             {
-                                return await DeleteAsync(endpoint, subscription, cancellationToken);
+                                return await DeleteAsync(endpoint, null, cancellationToken, false);
                             }
 
                             if (httpResponse.StatusCode == HttpStatusCode.NotFound)

@@ -79,10 +79,18 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
         /// </summary>
         private void LoadSubscriptions()
         {
-            ProgressForm.ExecuteAsync(async (p, a) =>
+            try
             {
-                cmbSubscriptions.DataSource = (await _context.GetSubscriptionsAsync(a.Token)).ToList();
-            }, this, "A obter subscrições...");
+                ProgressForm.ExecuteAsync(async (p, a) =>
+                {
+                    cmbSubscriptions.DataSource = (await _context.GetSubscriptionsAsync(a.Token)).ToList();
+                }, this, "A obter subscrições...");
+            }
+            catch (Exception e) when (!(e is OperationCanceledException))
+            {
+                ConsoleHelper.WriteError(e.ToString());
+                MessageBox.Show(this, e.Message, "Cloud", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
             _context.Subscription = cmbSubscriptions.SelectedItem as Subscription;
         }
 

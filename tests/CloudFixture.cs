@@ -1,0 +1,56 @@
+using Cloud;
+using Ixriren.HumanResources.GotoPayroll.Engines;
+using Ixriren.HumanResources.GotoPayroll.Properties;
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
+
+namespace Ixriren.HumanResources.GotoPayroll.Tests
+{
+    /// <summary>
+    /// Starts the cloud stand-in on a free local port and points the program's settings at it,
+    /// as the README's start command does; the verification page is fetched with curl.
+    /// </summary>
+    public sealed class CloudFixture : IDisposable
+    {
+        public CloudServer Server { get; }
+        public Form Owner { get; } = new Form();
+
+        public CloudFixture()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Server = new CloudServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json"), port);
+            foreach (var name in new[] { "PRODUCT", "APPS", "IDENTITY" })
+                Environment.SetEnvironmentVariable($"GOTOPAYROLL_{name}_ADDRESS", Server.Address);
+            Environment.SetEnvironmentVariable("GOTOPAYROLL_CLIENT_ID", "gotopayroll");
+            Environment.SetEnvironmentVariable("GOTOPAYROLL_CLIENT_SECRET", "segredo");
+            Environment.SetEnvironmentVariable("BROWSER", "curl -s");
+            AppConfiguration.SetEnvironment("pd");
+            Settings.Default.Token = null;
+            Owner.Show();
+        }
+
+        /// <summary>A signed-in context with the first subscription chosen.</summary>
+        public Context SignedIn()
+        {
+            var context = new Context(Owner);
+            ProgressForm.ExecuteAsync(async (p, a) =>
+            {
+                foreach (var subscription in await context.GetSubscriptionsAsync(a.Token))
+                    context.Subscription = context.Subscription ?? subscription;
+            }, Owner, "A obter subscrições...");
+            return context;
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+            Owner.Dispose();
+        }
+    }
+}
