@@ -33,6 +33,8 @@ namespace Ixriren.HumanResources.GotoPayroll
                 () => new Start(context, this),
                 () => new Login(context, this),
                 () => new Pages.Parameters(context, this),
+                () => new Mappings(context, this),
+                () => new DataPreview(context, this),
             };
             pages = new PageBase[factories.Length];
 

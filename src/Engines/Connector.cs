@@ -45,7 +45,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         /// The base address is given by the caller, and the endpoint is joined to it as written,
         /// with no "api/" prefix.
         /// </summary>
-        public async Task<T> GetAsync<T>(string baseAddress, string endpoint, CancellationToken cancellationToken)
+        public async Task<T> GetAsync<T>(string baseAddress, string endpoint, CancellationToken cancellationToken = default)
         {
             await Authentication.AuthenticationRequiredAsync();
 

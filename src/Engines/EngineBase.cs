@@ -222,6 +222,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 ProfessionalCategory = SafeType<string>(row["ProfessionalCategory"]),
                 InnerProfessionalCategory = SafeType<string>(row["ProfessionalCategory"]),
                 Department = SafeType<string>(row["Department"]),
+                InnerDepartement = SafeType<string>(row["Department"]),
                 EarningStartYear = SafeType<int>(row["EarningStartYear"]),
                 EarningsSuspensionYears = SafeType<int>(row["EarningsSuspensionYears"]),
             };

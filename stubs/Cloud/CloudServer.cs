@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -19,8 +20,7 @@ namespace Cloud
         private readonly JObject seed;
         private readonly Dictionary<string, List<JObject>> store = new Dictionary<string, List<JObject>>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, (string UserCode, bool Approved)> devices = new Dictionary<string, (string, bool)>();
-        private readonly Dictionary<string, DateTime> accessTokens = new Dictionary<string, DateTime>();
-        private readonly HashSet<string> refreshTokens = new HashSet<string>();
+        private readonly HashSet<string> usedRefreshTokens = new HashSet<string>();
 
         public string Address { get; }
 
@@ -45,14 +45,6 @@ namespace Cloud
         {
             lock (store)
                 return store.TryGetValue(collection, out var items) ? items.ToList() : new List<JObject>();
-        }
-
-        /// <summary>Makes every access token handed out so far expire at once.</summary>
-        public void ExpireTokens()
-        {
-            lock (accessTokens)
-                foreach (var token in accessTokens.Keys.ToList())
-                    accessTokens[token] = DateTime.MinValue;
         }
 
         private async Task Listen()
@@ -193,8 +185,8 @@ namespace Cloud
 
             if (grant == "refresh_token")
             {
-                lock (refreshTokens)
-                    if (!form.TryGetValue("refresh_token", out var refresh) || !refreshTokens.Remove(refresh))
+                lock (usedRefreshTokens)
+                    if (!form.TryGetValue("refresh_token", out var refresh) || !Valid(refresh, "refresh") || !usedRefreshTokens.Add(refresh))
                         return (400, new { error = "invalid_grant" });
                 return (200, NewToken());
             }
@@ -205,20 +197,42 @@ namespace Cloud
         private object NewToken()
         {
             var lifetime = (int?)seed["tokenLifetime"] ?? 3600;
-            var access = Guid.NewGuid().ToString("N");
-            var refresh = Guid.NewGuid().ToString("N");
-            lock (accessTokens)
-                accessTokens[access] = DateTime.UtcNow.AddSeconds(lifetime);
-            lock (refreshTokens)
-                refreshTokens.Add(refresh);
-            return new Dictionary<string, object> { ["access_token"] = access, ["refresh_token"] = refresh, ["expires_in"] = lifetime, ["token_type"] = "Bearer" };
+            return new Dictionary<string, object>
+            {
+                ["access_token"] = Sign("access", DateTime.UtcNow.AddSeconds(lifetime)),
+                ["refresh_token"] = Sign("refresh", DateTime.UtcNow.AddDays(30)),
+                ["expires_in"] = lifetime,
+                ["token_type"] = "Bearer"
+            };
+        }
+
+        /// <summary>
+        /// Tokens carry their kind and expiry, signed with the client secret, so they stay valid
+        /// when the server restarts with the same seed.
+        /// </summary>
+        private string Sign(string kind, DateTime until)
+        {
+            var payload = $"{kind}.{until.Ticks}.{Guid.NewGuid():N}";
+            return $"{payload}.{Signature(payload)}";
+        }
+
+        private string Signature(string payload)
+        {
+            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes((string)seed["client"]["secret"])))
+                return BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(payload))).Replace("-", "");
+        }
+
+        private bool Valid(string token, string kind)
+        {
+            var parts = token.Split('.');
+            return parts.Length == 4 && parts[0] == kind && long.TryParse(parts[1], out var ticks) && ticks > DateTime.UtcNow.Ticks
+                && parts[3] == Signature(string.Join(".", parts.Take(3)));
         }
 
         private bool Authorized(HttpListenerRequest request)
         {
             var header = request.Headers["Authorization"] ?? "";
-            lock (accessTokens)
-                return header.StartsWith("Bearer ") && accessTokens.TryGetValue(header.Substring(7), out var until) && until > DateTime.UtcNow;
+            return header.StartsWith("Bearer ") && Valid(header.Substring(7), "access");
         }
 
         #endregion
