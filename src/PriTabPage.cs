@@ -23,11 +23,11 @@ namespace Ixriren.HumanResources.GotoPayroll
 
         /// <summary>
         /// Multiple selection is forwarded, so the property editor edits all selected rows
-        /// together.
+        /// together; group rows carry no object and are left out.
         /// </summary>
         private void xtraGrid1_SelectionChanged(object sender, System.EventArgs e)
         {
-            propertyGrid1.SelectedObjects = xtraGrid1.GetSelection();
+            propertyGrid1.SelectedObjects = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(xtraGrid1.GetSelection(), o => o != null));
         }
 
         protected override void Dispose(bool disposing)

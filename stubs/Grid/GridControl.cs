@@ -198,8 +198,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 Grid.CellValuePushed += CellValuePushed;
                 Grid.CurrentCellDirtyStateChanged += (s, e) => { if (Grid.CurrentCell is DataGridViewCheckBoxCell) Grid.CommitEdit(DataGridViewDataErrorContexts.Commit); };
                 Grid.DataError += (s, e) => { e.ThrowException = false; Grid.Rows[e.RowIndex].ErrorText = e.Exception.Message; };
-                Grid.EditingControlShowing += (s, e) => { if (e.Control is ComboBox combo && Grid.CurrentCell.OwningColumn.Tag is GridColumn c && !((RepositoryItemLookUpEdit)c.ColumnEdit).UseReadOnlyAppearance) combo.DropDownStyle = ComboBoxStyle.DropDown; };
-                Grid.CellValidating += CellValidating;
+                Grid.EditingControlShowing += OfferLookUpValues;
                 Grid.RowPrePaint += PaintGroupRow;
                 Grid.CellToolTipTextNeeded += ToolTipNeeded;
                 Grid.SelectionChanged += (s, e) => SelectionChanged?.Invoke(this, new SelectionChangedEventArgs());
@@ -212,8 +211,21 @@ namespace DevExpress.XtraGrid.Views.Grid
             list = DataSource as IList ?? (DataSource as IListSource)?.GetList() ?? new object[0];
             properties = ListBindingHelper.GetListItemProperties(DataSource ?? list);
             if (DataSource is IBindingList bindingList)
-                bindingList.ListChanged += (s, e) => { if (ReferenceEquals(s, DataSource)) Rebuild(); };
+                bindingList.ListChanged += ListChanged;
             Rebuild();
+        }
+
+        /// <summary>A changed row is repainted; added or removed rows lay the grid out again once the edit is over.</summary>
+        private void ListChanged(object sender, ListChangedEventArgs e)
+        {
+            if (!ReferenceEquals(sender, DataSource))
+                return;
+            if (e.ListChangedType == ListChangedType.ItemChanged)
+                Grid.Invalidate();
+            else if (Grid.IsHandleCreated)
+                Grid.BeginInvoke((Action)Rebuild);
+            else
+                Rebuild();
         }
 
         /// <summary>One column per browsable public property of the row type.</summary>
@@ -245,7 +257,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             foreach (var column in Columns.Where(c => c.Visible && c != groupColumn))
             {
                 DataGridViewColumn gridColumn;
-                if (column.ColumnEdit is RepositoryItemLookUpEdit lookUp)
+                if (column.ColumnEdit is RepositoryItemLookUpEdit lookUp && lookUp.UseReadOnlyAppearance)
                 {
                     var combo = new DataGridViewComboBoxColumn { DisplayStyle = DataGridViewComboBoxDisplayStyle.ComboBox, FlatStyle = FlatStyle.Flat };
                     combo.Items.AddRange(((lookUp.DataSource as IEnumerable)?.Cast<object>() ?? new object[0]).Select(i => i.ToString()).Distinct().ToArray());
@@ -284,7 +296,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             Grid.MultiSelect = OptionsSelection.MultiSelect;
             Grid.AllowUserToDeleteRows = false;
             Grid.AutoSizeColumnsMode = OptionsView.ColumnAutoWidth ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
-            Grid.RowCount = rows.Count;
+            Grid.RowCount = Grid.ColumnCount > 0 ? rows.Count : 0;
         }
 
         private object CellValue(int rowIndex, int columnIndex)
@@ -298,11 +310,20 @@ namespace DevExpress.XtraGrid.Views.Grid
             return value is Enum || Grid.Columns[columnIndex] is DataGridViewComboBoxColumn ? value?.ToString() : value;
         }
 
-        /// <summary>A free text typed in an editable drop-down becomes one of its items.</summary>
-        private void CellValidating(object sender, DataGridViewCellValidatingEventArgs e)
+        /// <summary>An editable drop-down takes free text and suggests its values as they are typed.</summary>
+        private void OfferLookUpValues(object sender, DataGridViewEditingControlShowingEventArgs e)
         {
-            if (Grid.Columns[e.ColumnIndex] is DataGridViewComboBoxColumn combo && e.FormattedValue is string text && text.Length > 0 && !combo.Items.Contains(text))
-                combo.Items.Add(text);
+            if (e.Control is TextBox text && Grid.CurrentCell.OwningColumn.Tag is GridColumn column)
+            {
+                var values = (column.ColumnEdit as RepositoryItemLookUpEdit)?.DataSource as IEnumerable;
+                text.AutoCompleteMode = values == null ? AutoCompleteMode.None : AutoCompleteMode.SuggestAppend;
+                text.AutoCompleteSource = values == null ? AutoCompleteSource.None : AutoCompleteSource.CustomSource;
+                if (values != null)
+                {
+                    text.AutoCompleteCustomSource = new AutoCompleteStringCollection();
+                    text.AutoCompleteCustomSource.AddRange(values.Cast<object>().Select(v => v.ToString()).ToArray());
+                }
+            }
         }
 
         /// <summary>Writes an edited cell back into its row object.</summary>
@@ -397,7 +418,11 @@ namespace DevExpress.XtraGrid.Views.Grid
             };
         }
 
-        public void BestFitColumns() => Grid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
+        public void BestFitColumns()
+        {
+            Grid.AutoSizeColumnsMode = OptionsView.ColumnAutoWidth ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
+            Grid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
+        }
 
         /// <summary>Groups are always shown expanded.</summary>
         public void ExpandAllGroups() { }
