@@ -129,7 +129,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         {
             var result = await Connector.GetAsync<ODataResponse<Company>>(
                     AppConfiguration.Environment.ProductBaseAddress.Trim('/'),
-                    ODataResponse<Company>.OdataUrl($"api/{Subscription.SubscriptionKey}/corePatterns/companies", "Id, IsActive, CompanyKey, Name, Country, CompanyTaxID"),
+                    ODataResponse<Company>.OdataUrl($"api/{Subscription.SubscriptionKey}/corePatterns/companies", "$select=Id, IsActive, CompanyKey, Name, Country, CompanyTaxID"),
                 cancellationToken);
 
             // A null response yields null rather than an empty list.

@@ -30,7 +30,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         private async Task LoadDependancies()
         {
             var contractTypes = await _context.Connector.GetAsync<ODataResponse<ContractTypeResource>>(
-                ODataResponse<ContractTypeResource>.OdataUrl("payrollCore/contractTypes", "ContractTypeKey, Name, TypeContract", ""),
+                ODataResponse<ContractTypeResource>.OdataUrl("payrollCore/contractTypes", "$select=ContractTypeKey, Name, TypeContract", ""),
                 _context.Subscription);
 
             ContractTypes = contractTypes?.Items?.ToList();
@@ -56,7 +56,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
             try
             {
 
-                var request = ODataResponse<BenefitAccountType>.OdataUrl("payrollCore/benefitAccountTypes", "BalanceMinValidate", $"BenefitAccountTypeKey eq '{benefitAccountTypeKey.GetKey()}'");
+                var request = ODataResponse<BenefitAccountType>.OdataUrl("payrollCore/benefitAccountTypes", "$select=BalanceMinValidate", $"BenefitAccountTypeKey eq '{benefitAccountTypeKey.GetKey()}'");
                 var response = await _context.Connector.GetAsync<ODataResponse<BenefitAccountType>>(request, _context.Subscription, CancellationToken.None);
                 if (!response.Items.Any())
                 {
@@ -315,7 +315,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
             if (!_context.Parameters.ExportContracts || contract.Imported || !contract.Selected) return true;
 
             var existingContract = await _context.Connector.GetAsync<ODataResponse<Contract>>(
-                ODataResponse<Contract>.OdataUrl("payrollCore/contracts", "ContractKey, ContractState",
+                ODataResponse<Contract>.OdataUrl("payrollCore/contracts", "$select=ContractKey, ContractState",
                     $"Company eq '{this._context.Parameters.TargetRoseCompany.Codigo}' and ContractKey eq '{contract.ContractKey}'"),
                     _context.Subscription, cancellation);
 
@@ -382,7 +382,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                     contract.ContractDeductions = _context.Data.ContractsDeductionList.Where(x => x.Selected && x.ContractKey == contract.ContractKey).ToList();
                 }
 
-                if (_context.Parameters.ExportBenefitAccountEntries)
+                if (_context.Parameters.ExportContractBenefitsAccounts)
                 {
                     contract.ContractBenefitAccounts = _context.Data.ContractsBenefitAccountList.Where(x => x.Selected && x.ContractKey == contract.ContractKey).ToList();
                 }
@@ -417,7 +417,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
             if (contractShcedules.Any())
             {
                 var existingContractSchedules = await _context.Connector.GetAsync<ODataResponse<ContractScheduleResource>>(
-                  ODataResponse<ContractScheduleResource>.OdataUrl("payrollCore/contractSchedules", "ContractScheduleKey", $"Contract eq '{contract.ContractKey}'"),
+                  ODataResponse<ContractScheduleResource>.OdataUrl("payrollCore/contractSchedules", "$select=ContractScheduleKey", $"Contract eq '{contract.ContractKey}'"),
                       _context.Subscription, cancellation);
 
                 foreach (var contractSchedule in existingContractSchedules.Items)
@@ -465,7 +465,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
             if (contractDimentsions.Any())
             {
                 var existingContractDimensions = await _context.Connector.GetAsync<ODataResponse<ContractDimensionResource>>(
-                  ODataResponse<ContractDimensionResource>.OdataUrl("payrollCore/contractDimensions", "ContractDimensionKey", $"Contract eq '{contract.ContractKey}'"),
+                  ODataResponse<ContractDimensionResource>.OdataUrl("payrollCore/contractDimensions", "$select=ContractDimensionKey", $"Contract eq '{contract.ContractKey}'"),
                       _context.Subscription, cancellation);
 
                 foreach (var contractDimension in existingContractDimensions.Items)

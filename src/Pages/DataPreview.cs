@@ -360,12 +360,10 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
                         return false;
                     }
                     AbsenceValidator.Fix(_context.Data.AbsencesList);
-                    if (StringFieldValidator.Validate(this, _context.Data.AbsencesList.Where(e => e.Selected).ToList()))
+                    if (!StringFieldValidator.Validate(this, _context.Data.AbsencesList.Where(e => e.Selected).ToList()))
                     {
-                        return true;
+                        return false;
                     }
-
-                    return false;
                 }
             }
             if (_context.Parameters.ExportVacations)
@@ -380,12 +378,10 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
                     // Vacations go through the same fixer as absences. Here too it applies to the
                     // whole list, and the result is judged again on the selected rows only.
                     AbsenceValidator.Fix(_context.Data.VacationsList);
-                    if (StringFieldValidator.Validate(this, _context.Data.VacationsList.Where(e => e.Selected).ToList()))
+                    if (!StringFieldValidator.Validate(this, _context.Data.VacationsList.Where(e => e.Selected).ToList()))
                     {
-                        return true;
+                        return false;
                     }
-
-                    return false;
                 }
             }
             if (_context.Parameters.ExportExtraEarnings)

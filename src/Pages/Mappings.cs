@@ -596,7 +596,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
           try
           {
             var benefitAccountTypes = await this._context.Connector.GetAsync<ODataResponse<BenefitAccountType>>(
-              ODataResponse<BenefitAccountType>.OdataUrl("payrollCore/benefitAccountTypes", "DebitAbsence",
+              ODataResponse<BenefitAccountType>.OdataUrl("payrollCore/benefitAccountTypes", "$select=DebitAbsence",
                 $"BenefitAccountTypeKey eq '{this._context.Parameters.OtherMappings.VacationsAccountType.GetKey()}'"),
               this._context.Subscription, System.Threading.CancellationToken.None);
             // SingleOrDefault expects at most one account type for the key. More than one would
@@ -688,7 +688,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
           }
 
           var dimensionValues = await this._context.Connector.GetAsync<ODataResponse<DimensionValue>>(
-            ODataResponse<DimensionValue>.OdataUrl("businesscore/dimensionValues", "Dimension,DimensionValueKey,Description", filter),
+            ODataResponse<DimensionValue>.OdataUrl("businesscore/dimensionValues", "$select=Dimension,DimensionValueKey,Description", filter),
             this._context.Subscription, System.Threading.CancellationToken.None);
 
           index = 0;
@@ -728,7 +728,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
           var oldestResult  = await this._context.Connector.GetAsync<ODataResponse<WorkLocationResource>>(
             AppConfiguration.Environment.ProductBaseAddress.Trim('/'),
             ODataResponse<WorkLocationResource>.OdataUrl($"api/{this._context.Subscription.SubscriptionKey}/payrollCore/workLocations",
-                      "WorkLocationKey, Name, IsHeadQuarter", ""));
+                      "$select=WorkLocationKey, Name, IsHeadQuarter", ""));
 
           var worklocationCloudDefault = oldestResult?.Items.FirstOrDefault(e => e.IsHeadQuarter);
 

@@ -205,7 +205,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
                 // At most one contract is asked for, so Count is only used to tell whether
                 // contracts already exist.
-                var r2 = await _context.Connector.GetAsync<ODataResponse<Contract>>(ODataResponse<Contract>.OdataUrl("payrollCore/contracts", "ContractKey",$"Company eq '{_context.Parameters.TargetRoseCompany.Codigo}'", "$top=1"), _context.Subscription);
+                var r2 = await _context.Connector.GetAsync<ODataResponse<Contract>>(ODataResponse<Contract>.OdataUrl("payrollCore/contracts", "$select=ContractKey",$"Company eq '{_context.Parameters.TargetRoseCompany.Codigo}'", "$top=1"), _context.Subscription);
                 if (r2.Count > 0)
                 {
                     strinfBuilder.AppendLine($"A subscrição '{_context.Subscription}' já tem {r2.Count} contratos criados na empresa '{_context.Parameters.TargetRoseCompany}'").AppendLine();
