@@ -2,6 +2,9 @@ using Cloud;
 using Ixriren.HumanResources.GotoPayroll.Engines;
 using Ixriren.HumanResources.GotoPayroll.Properties;
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -34,6 +37,44 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
             Settings.Default.Token = null;
             Owner.Show();
         }
+
+        public static string DataFile => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "dados.xml");
+
+        /// <summary>A signed-in context with the sample data file loaded and DEMO as the target.</summary>
+        public Context WithDataFile()
+        {
+            var context = SignedIn();
+            context.LoadData(DataFile);
+            context.Parameters.TargetRoseCompany = new Entities.Company { Codigo = "DEMO", CompanyTaxID = "500000000" };
+            return context;
+        }
+
+        /// <summary>
+        /// Runs a step that opens modal windows and answers each notes window or message box by its
+        /// caption and text; returns what they said.
+        /// </summary>
+        public static List<string> Answering(Func<string, string, DialogResult> answer, Action step)
+        {
+            var said = new List<string>();
+            using (var timer = new Timer { Interval = 150 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f is FormMostraNotas || f.GetType().Name == "MessageBoxForm").ToList())
+                    {
+                        var text = form.Controls.OfType<TextBox>().FirstOrDefault()?.Text ?? "";
+                        said.Add($"{form.Text}: {text}");
+                        form.DialogResult = answer(form.Text, text);
+                    }
+                };
+                timer.Start();
+                step();
+            }
+            return said;
+        }
+
+        public static T Field<T>(object owner, string name)
+            => (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
         /// <summary>A signed-in context with the first subscription chosen.</summary>
         public Context SignedIn()
