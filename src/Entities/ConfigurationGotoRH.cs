@@ -399,7 +399,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
 
                 return Mapp.Items[BaseService];
             }
-            set { Mapp.Items[BaseService] = value; }
+            // The lists load in parallel, so the shared dictionary is written under a lock.
+            set { lock (Mapp.Items) Mapp.Items[BaseService] = value; }
         }
 
         public System.Boolean DataLoader { get; set; }
