@@ -48,6 +48,19 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
             Assert.Equal(2, Field<ComboBox>(parameters, "cmbPeopleCompanies").Items.Count);
         }
 
+        [Fact]
+        public void InErpModeNextStopsWhereTheCompanyDatabaseCannotBeRead()
+        {
+            var context = cloud.SignedIn();
+            Assert.True(LoginPage(context, "admin", "admin").CanGoNext());
+            var parameters = new Pages.Parameters(context, null);
+            cloud.Owner.Controls.Add(parameters);
+            parameters.ShowPage();
+
+            Assert.ThrowsAny<System.Data.Common.DbException>(() => parameters.CanGoNext());
+            Assert.Null(context.Parameters.CountryKey);
+        }
+
         [Theory]
         [InlineData("admin", "errada", "Password inválida.")]
         [InlineData("inativo", "inativo", "Utilizador desativado.")]
