@@ -427,8 +427,10 @@ namespace DevExpress.XtraGrid.Views.Grid
         /// <summary>Groups are always shown expanded.</summary>
         public void ExpandAllGroups() { }
 
+        /// <summary>The width of the widest of its caption and values, measured as text.</summary>
         internal int BestWidth(GridColumn column)
-            => Grid.Columns.Contains(column.FieldName) ? Grid.Columns[column.FieldName].GetPreferredWidth(DataGridViewAutoSizeColumnMode.AllCells, true) : column.Width;
+            => DataRowHandles().Select(h => GetRowCellValue(h, column)?.ToString() ?? "").Append(column.GetCaption())
+                .Max(text => TextRenderer.MeasureText(text, Grid.Font).Width) + 16;
 
         internal DataGridViewColumn GridColumnOf(GridColumn column)
             => control != null && Grid.Columns.Contains(column.FieldName) ? Grid.Columns[column.FieldName] : null;
