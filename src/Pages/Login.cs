@@ -115,7 +115,9 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             engine.Initialize(product.LinhaProduto, cmbInstances.SelectedItem as string, product.Versao);
             engine.ValidateLogin(txtUser.Text, txtPassword.Text, chkWinAuth.Checked);
 
-            _context.Parameters = new Entities.Parameters();
+            // Parameters loaded from a data file are not carried over to the ERP.
+            if (_context.Parameters.UseDataFile)
+                _context.Parameters = new Entities.Parameters();
             _context.Parameters.SelectedProduct = product;
             _context.Parameters.SelectedInstance = cmbInstances.SelectedItem as string;
             _context.Parameters.UserName = engine.UserName;
