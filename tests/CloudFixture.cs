@@ -73,6 +73,14 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
             return said;
         }
 
+        /// <summary>Hosts a wizard page in the owner window and shows it, as the wizard does.</summary>
+        public T Show<T>(T page) where T : Pages.PageBase
+        {
+            Owner.Controls.Add(page);
+            page.ShowPage();
+            return page;
+        }
+
         public static T Field<T>(object owner, string name)
             => (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 

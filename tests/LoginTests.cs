@@ -23,9 +23,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
 
         private Login LoginPage(Context context, string user, string password)
         {
-            var page = new Login(context, null);
-            cloud.Owner.Controls.Add(page);
-            page.ShowPage();
+            var page = cloud.Show(new Login(context, null));
             Field<TextBox>(page, "txtUser").Text = user;
             Field<TextBox>(page, "txtPassword").Text = password;
             return page;
@@ -39,9 +37,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
 
             Assert.IsType<EngineV10>(context.Engine);
             Assert.Equal("admin", context.Parameters.UserName);
-            var parameters = new Pages.Parameters(context, null);
-            cloud.Owner.Controls.Add(parameters);
-            parameters.ShowPage();
+            var parameters = cloud.Show(new Pages.Parameters(context, null));
             var companies = Field<ComboBox>(parameters, "cmbCompanies").Items.Cast<Company>().ToList();
             Assert.Equal(new[] { "DEMO", "OUTRA" }, companies.Select(c => c.Codigo));
             Assert.Equal("Pequena e média empresa", companies[0].Categoria);
@@ -53,9 +49,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
         {
             var context = cloud.SignedIn();
             Assert.True(LoginPage(context, "admin", "admin").CanGoNext());
-            var parameters = new Pages.Parameters(context, null);
-            cloud.Owner.Controls.Add(parameters);
-            parameters.ShowPage();
+            var parameters = cloud.Show(new Pages.Parameters(context, null));
 
             Assert.ThrowsAny<System.Data.Common.DbException>(() => parameters.CanGoNext());
             Assert.Null(context.Parameters.CountryKey);
@@ -81,9 +75,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
             Field<TextBox>(login, "txtDataFile").Text = DataFile;
             Assert.True(login.CanGoNext());
 
-            var parameters = new Pages.Parameters(context, null);
-            cloud.Owner.Controls.Add(parameters);
-            parameters.ShowPage();
+            var parameters = cloud.Show(new Pages.Parameters(context, null));
             var companies = Field<ComboBox>(parameters, "cmbCompanies");
             Assert.True(context.Parameters.UseDataFile);
             Assert.Equal("DEMO", Assert.IsType<Company>(Assert.Single(companies.Items)).Codigo);
@@ -94,9 +86,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
         public void TheCloudChecksListWhatTheTargetCompanyLacks()
         {
             var context = cloud.WithDataFile();
-            var parameters = new Pages.Parameters(context, null);
-            cloud.Owner.Controls.Add(parameters);
-            parameters.ShowPage();
+            var parameters = cloud.Show(new Pages.Parameters(context, null));
             var target = Field<ComboBox>(parameters, "cmbPeopleCompanies");
             target.SelectedItem = target.Items.Cast<Company>().Single(c => c.Codigo == "OUTRA");
 

@@ -19,13 +19,6 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
 
         public MappingsTests(CloudFixture cloud) => this.cloud = cloud;
 
-        private T Page<T>(T page) where T : PageBase
-        {
-            cloud.Owner.Controls.Add(page);
-            page.ShowPage();
-            return page;
-        }
-
         [Fact]
         public void ValidationReportsBlankMappingsAndTheCodesToCreate()
         {
@@ -46,7 +39,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
         public void NextOnMappingsAppliesDepartmentsVacationTypesAndDimensions()
         {
             var context = cloud.WithDataFile();
-            var page = Page(new Mappings(context, null));
+            var page = cloud.Show(new Mappings(context, null));
             context.MappData.Departments.Single(d => d.From == "INF").To = "INF";
             context.Data.VacationsList[0].AbsenceType = "OUTRO";
 
@@ -62,7 +55,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
         public void AFixedAbsenceGoesOnToTheListsAfterIt()
         {
             var context = cloud.WithDataFile();
-            var page = Page(new DataPreview(context, null));
+            var page = cloud.Show(new DataPreview(context, null));
 
             var said = Answering((caption, text) => caption == "Ausências" ? DialogResult.Yes
                 : text.Contains("Ausências com contrato") ? DialogResult.Cancel
