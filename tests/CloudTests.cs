@@ -33,9 +33,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
             var context = cloud.SignedIn();
             var refresh = Settings.Default.Token.RefreshToken;
             Settings.Default.Token.ValidUntil = DateTime.Now;
+            lock (cloud.Server.Requests)
+                cloud.Server.Requests.Clear();
 
             ProgressForm.ExecuteAsync(async (p, a) => await context.GetCompaniesAsync(a.Token), cloud.Owner, "Cloud");
 
+            Assert.Equal("POST connect/token refresh_token", cloud.Server.Requests.Single(r => r.StartsWith("POST connect/")));
             Assert.NotEqual(refresh, Settings.Default.Token.RefreshToken);
         }
 

@@ -17,7 +17,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
     /// </summary>
     public class EngineTests
     {
-        private class RowsEngine : EngineV10
+        internal class RowsEngine : EngineV10
         {
             /// <summary>Every column that the engine's queries select.</summary>
             private const string Columns = "AbonoFalhas AbsenceType BenefitAccountTarget BenefitAccountType BirthDate BuildingNumber CalculationKind "
@@ -178,6 +178,22 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
 
             Assert.Same(context.MappData.Departments, departments);
             Assert.Equal(("INF", "INF", "Informática"), departments.Select(d => (d.From, d.To, d.Description)).Single());
+        }
+
+        [Fact]
+        public void TheCompanyDatabaseMustReachTheMinimumVersion()
+        {
+            bool Valid(params object[] rows)
+            {
+                engine.Rows = rows;
+                return engine.IsVersionValid("DEMO");
+            }
+
+            Assert.True(Valid(new { Versao = "7.81138" }));
+            Assert.True(Valid(new { Versao = "PS.7.9" }));
+            Assert.False(Valid(new { Versao = "7.81" }));
+            Assert.All(new[] { new object[0], new object[] { new { Versao = "PS.7.90.1" } } },
+                rows => Assert.Equal("Não foi possivel validar a versão da base de dados.", Assert.Throws<Exception>(() => Valid(rows)).Message));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using Ixriren.HumanResources.GotoPayroll.Engines;
 using Ixriren.HumanResources.GotoPayroll.Entities;
+using Ixriren.HumanResources.GotoPayroll.Entities.Enums;
 using Ixriren.HumanResources.GotoPayroll.Pages;
 using System;
 using System.IO;
@@ -45,14 +46,37 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
         }
 
         [Fact]
-        public void InErpModeNextStopsWhereTheCompanyDatabaseCannotBeRead()
+        public void WindowsAuthenticationLogsInAsTheErpUserOfTheCurrentAccount()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            File.WriteAllText(Path.Combine(folder, "erp.json"), File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "erp", "erp.json"))
+                .Replace("\"WindowsAccount\": \"root\"", $"\"WindowsAccount\": \"{Environment.UserName}\""));
+            Environment.SetEnvironmentVariable("PERCURSOSGP100", folder);
+            var context = cloud.SignedIn();
+            var login = LoginPage(context, "", "");
+            Field<CheckBox>(login, "chkWinAuth").Checked = true;
+
+            Assert.True(login.CanGoNext());
+            Assert.Equal(("admin", "admin"), (context.Parameters.UserName, context.Parameters.Password));
+        }
+
+        [Fact]
+        public void InErpModeNextChecksTheDatabaseVersionBeforeSettingTheCountry()
         {
             var context = cloud.SignedIn();
-            Assert.True(LoginPage(context, "admin", "admin").CanGoNext());
+            var engine = new EngineTests.RowsEngine();
+            engine.Initialize(LinhaProdutos.lpProfissional, "DEFAULT", 101);
+            engine.ValidateLogin("admin", "admin", false);
+            context.Engine = engine;
             var parameters = cloud.Show(new Pages.Parameters(context, null));
 
-            Assert.ThrowsAny<System.Data.Common.DbException>(() => parameters.CanGoNext());
+            engine.Rows = new object[] { new { Versao = "7.81" } };
+            Assert.Contains("versão mínima", Assert.ThrowsAny<Exception>(() => parameters.CanGoNext()).Message);
             Assert.Null(context.Parameters.CountryKey);
+
+            engine.Rows = new object[] { new { Versao = "PS.7.9" } };
+            Answering((caption, text) => DialogResult.Cancel, () => parameters.CanGoNext());
+            Assert.Equal("PT", context.Parameters.CountryKey);
         }
 
         [Theory]

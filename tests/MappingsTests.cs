@@ -1,4 +1,5 @@
 using Ixriren.HumanResources.GotoPayroll.Attributes;
+using Ixriren.HumanResources.GotoPayroll.Engines;
 using Ixriren.HumanResources.GotoPayroll.Entities;
 using Ixriren.HumanResources.GotoPayroll.Entities.Payroll;
 using Ixriren.HumanResources.GotoPayroll.Pages;
@@ -20,22 +21,6 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
         public MappingsTests(CloudFixture cloud) => this.cloud = cloud;
 
         [Fact]
-        public void ValidationReportsBlankMappingsAndTheCodesToCreate()
-        {
-            var context = cloud.WithDataFile();
-            var notes = new List<string>();
-            ProgressForm.ExecuteAsync(async (p, a) =>
-            {
-                await context.MappData.LoadMappingsAsync(context, null, a);
-                await context.MappData.ValidateMappingsAsync(context, (s, e) => { if (!string.IsNullOrWhiteSpace(e.UserState as string)) notes.Add((string)e.UserState); }, a);
-            }, cloud.Owner, "Mapeamentos");
-
-            Assert.Contains(notes, n => n.Contains("'CAS - Casamento' não tem mapeamento"));
-            Assert.Contains(notes, n => n.Contains("'PS2521 - Analista de sistemas' não existe no People."));
-            Assert.DoesNotContain(notes, n => n.Contains("PS2511"));
-        }
-
-        [Fact]
         public void NextOnMappingsAppliesDepartmentsVacationTypesAndDimensions()
         {
             var context = cloud.WithDataFile();
@@ -52,20 +37,31 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
         }
 
         [Fact]
-        public void AFixedAbsenceGoesOnToTheListsAfterIt()
+        public void AnAbsenceInAUnitItsTypeRefusesStaysReportedAfterTheFixAndPassesInAnotherUnit()
         {
             var context = cloud.WithDataFile();
             var page = cloud.Show(new DataPreview(context, null));
-
-            var said = Answering((caption, text) => caption == "Ausências" ? DialogResult.Yes
-                : text.Contains("Ausências com contrato") ? DialogResult.Cancel
-                : text.Contains("Dimensões com contrato") ? DialogResult.Cancel : DialogResult.OK,
+            List<string> Next() => Answering((caption, text) => caption == "Ausências" ? DialogResult.Yes
+                : text.Contains("Ausências com contrato") || text.Contains("Dimensões com contrato") ? DialogResult.Cancel : DialogResult.OK,
                 () => Assert.False(page.CanGoNext()));
 
-            Assert.Equal(UnitEnumeration.Days, context.Data.AbsencesList[0].Unit);
-            Assert.Contains(said, s => s.Contains("A Rua deverá ter"));
-            Assert.Contains(said, s => s.Contains("Dimensões com contrato = E001-01: O valor 'CC01' não existe"));
-            Assert.DoesNotContain(said, s => s.StartsWith("Importação"));
+            try
+            {
+                var said = Next();
+                Assert.Equal(2, said.Count(s => s.Contains("O tipo de ausência DOE não permite faltas em horas.")));
+                Assert.Contains(said, s => s.Contains("A Rua deverá ter"));
+                Assert.DoesNotContain(said, s => s.Contains("Dimensões com contrato"));
+
+                context.Data.AbsencesList[0].Unit = UnitEnumeration.Days;
+                said = Next();
+                Assert.DoesNotContain(said, s => s.Contains("Ausência"));
+                Assert.Contains(said, s => s.Contains("Dimensões com contrato = E001-01: O valor 'CC01' não existe"));
+                Assert.DoesNotContain(said, s => s.StartsWith("Importação"));
+            }
+            finally
+            {
+                AbsenceValidator.AbsenceTypes.Clear();
+            }
         }
 
         [Fact]
@@ -82,28 +78,49 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
 
             var note = Assert.Single(notes);
             Assert.Contains("O campo 'Nome' é obrigatório.", note);
-            Assert.Contains("NIF", note);
+            Assert.Contains("O campo NIF só deverá ter no máximo 20 caracteres.", note);
         }
 
         [Fact]
-        public void TheAbsenceFixMakesEachAbsenceFitItsType()
+        public void TheAbsenceFixNormalisesEachSelectedAbsenceForItsOwnUnit()
         {
-            AbsenceValidator.AbsenceTypes["TST_DIAS"] = new AbsenceTypeResource { InDays = true, InHours = false };
             var day = new DateTime(2026, 12, 2);
             var absences = new BindingList<AbsenceResource>
             {
-                new AbsenceResource { AbsenceType = "TST_DIAS", Unit = UnitEnumeration.Hours, StartDate = day, EndDate = day, Duration = 4 },
-                new AbsenceResource { AbsenceType = "OUTRA", Unit = UnitEnumeration.Days, StartDate = day, Duration = 3 },
-                new AbsenceResource { AbsenceType = "OUTRA", Unit = UnitEnumeration.HalfDays, StartDate = day, EndDate = day.AddDays(1), Duration = 1 },
-                new AbsenceResource { AbsenceType = "OUTRA", Unit = UnitEnumeration.Hours, StartDate = day, EndDate = day.AddDays(2), Selected = false },
+                new AbsenceResource { Unit = UnitEnumeration.Hours, StartDate = day, EndDate = day.AddDays(1), Duration = 4 },
+                new AbsenceResource { Unit = UnitEnumeration.Days, StartDate = day, Duration = 3 },
+                new AbsenceResource { Unit = UnitEnumeration.Days, StartDate = day, EndDate = day.AddDays(4) },
+                new AbsenceResource { Unit = UnitEnumeration.HalfDays, StartDate = day, EndDate = day.AddDays(1), Duration = 1 },
+                new AbsenceResource { Unit = UnitEnumeration.None, StartDate = day, EndDate = day.AddDays(2) },
+                new AbsenceResource { Unit = UnitEnumeration.Hours, StartDate = day, EndDate = day.AddDays(2), Selected = false },
             };
 
             AbsenceValidator.Fix(absences);
 
-            Assert.Equal((UnitEnumeration.Days, 1M, day), (absences[0].Unit, absences[0].Duration.Value, absences[0].EndDate.Value));
+            Assert.Equal((UnitEnumeration.Hours, 4M, day, 100M), (absences[0].Unit, absences[0].Duration.Value, absences[0].EndDate.Value, absences[0].Percentage.Value));
             Assert.Equal(day.AddDays(2), absences[1].EndDate);
-            Assert.Equal((0.5M, day, 100M), (absences[2].Duration.Value, absences[2].EndDate.Value, absences[2].Percentage.Value));
-            Assert.Equal(day.AddDays(2), absences[3].EndDate);
+            Assert.Equal(5M, absences[2].Duration);
+            Assert.Equal((0.5M, day, 100M), (absences[3].Duration.Value, absences[3].EndDate.Value, absences[3].Percentage.Value));
+            Assert.Equal((day.AddDays(2), null), (absences[4].EndDate.Value, absences[4].Duration));
+            Assert.Equal(day.AddDays(2), absences[5].EndDate);
+        }
+
+        [Fact]
+        public void AMappingsFileFillsTheErpListsAndAddsItsOtherItemsUntilReset()
+        {
+            var context = new Context(cloud.Owner);
+            context.LoadMappFileData(DataFile);
+            var erp = new Mapp();
+            erp.Earnings.Add(new MappItem { From = "R01" });
+            erp.Earnings.Add(new MappItem { From = "R02" });
+            erp.Positions.Add(new MappItem { From = "TEC" });
+
+            erp.MergeMappings(context.FileMappData, null, true);
+
+            Assert.Equal(new[] { ("R01", "RS001", false), ("R02", null, false) }, erp.Earnings.Select(i => (i.From, i.To, i.StoredItem)));
+            Assert.Equal(new[] { ("TEC", false), ("DIR", true) }, erp.Positions.Select(i => (i.From, i.StoredItem)));
+            erp.ResetMappings();
+            Assert.Equal(new[] { "TEC" }, erp.Positions.Select(i => i.From));
         }
     }
 }

@@ -157,18 +157,6 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                     continue;
                 }
 
-                // A unit that the absence type does not allow, as the cloud answered during the
-                // validation, becomes the first one it allows; days are then counted from the dates.
-                if (item.AbsenceType != null && AbsenceTypes.TryGetValue(item.AbsenceType, out var type) && type != null && !Allows(type, item.Unit))
-                {
-                    var unit = new[] { UnitEnumeration.Days, UnitEnumeration.HalfDays, UnitEnumeration.Hours }.FirstOrDefault(u => Allows(type, u));
-                    if (unit != UnitEnumeration.None)
-                    {
-                        item.Unit = unit;
-                        item.Duration = unit == UnitEnumeration.Days ? null : item.Duration;
-                    }
-                }
-
                 switch (item.Unit)
                 {
                     case UnitEnumeration.None:
@@ -204,9 +192,6 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
 
             items.ResetBindings();
         }
-
-        private static bool Allows(AbsenceTypeResource type, UnitEnumeration unit)
-            => unit == UnitEnumeration.Days ? type.InDays == true : unit == UnitEnumeration.HalfDays ? type.InHalfDays == true : unit == UnitEnumeration.Hours && type.InHours == true;
 
         /// <summary>
         /// Merges Days vacations of the same contract, type and unit that overlap or touch. Other

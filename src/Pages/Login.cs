@@ -35,6 +35,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             Controls.AddRange(new Control[] { source, cloud });
 
             cmbProducts.SelectedIndexChanged += (s, e) => LoadInstances();
+            chkWinAuth.CheckedChanged += (s, e) => txtUser.Enabled = txtPassword.Enabled = !chkWinAuth.Checked;
             btnDataFile.Click += (s, e) => SelectDataFile();
             btnSubscriptions.Click += (s, e) => LoadSubscriptions();
             cmbSubscriptions.SelectedIndexChanged += (s, e) => _context.Subscription = cmbSubscriptions.SelectedItem as Subscription;
@@ -113,7 +114,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
             var engine = (EngineBase)Activator.CreateInstance(product.Engine);
             engine.Initialize(product.LinhaProduto, cmbInstances.SelectedItem as string, product.Versao);
-            engine.ValidateLogin(txtUser.Text, txtPassword.Text, chkWinAuth.Checked);
+            // With Windows authentication the current account is the user, and the boxes do not apply.
+            engine.ValidateLogin(chkWinAuth.Checked ? Environment.UserName : txtUser.Text, chkWinAuth.Checked ? "" : txtPassword.Text, chkWinAuth.Checked);
 
             // Parameters loaded from a data file are not carried over to the ERP.
             if (_context.Parameters.UseDataFile)

@@ -27,7 +27,7 @@ namespace Cloud
         /// <summary>While above zero, each product API request is refused with 401 and counts it down.</summary>
         public int RefuseRequests { get; set; }
 
-        /// <summary>Every product API request, as "METHOD path?query", in order.</summary>
+        /// <summary>Every product API request, as "METHOD path?query", and every token grant, as "POST connect/token grant", in order.</summary>
         public List<string> Requests { get; } = new List<string>();
 
         public CloudServer(string seedFile, int port)
@@ -170,6 +170,8 @@ namespace Cloud
                 return (401, new { error = "invalid_client" });
 
             form.TryGetValue("grant_type", out var grant);
+            lock (Requests)
+                Requests.Add($"POST connect/token {grant}");
             if (grant == "urn:ietf:params:oauth:grant-type:device_code")
             {
                 lock (devices)

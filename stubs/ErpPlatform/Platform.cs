@@ -150,7 +150,7 @@ namespace AdmEngine100
         internal clsCategoriasEmpresas(StdPlatBS100.ErpData data) => this.data = data;
 
         public AdmBECategoriaEmpresa Edita(string category)
-            => data.Categories.TryGetValue(category, out var description) ? new AdmBECategoriaEmpresa { Categoria = category, Descricao = description } : null;
+            => data.Categories.TryGetValue(category, out var description) ? new AdmBECategoriaEmpresa { Descricao = description } : null;
     }
 }
 
@@ -166,7 +166,6 @@ namespace AdmBE100
 
     public class AdmBECategoriaEmpresa
     {
-        public string Categoria { get; set; }
         public string Descricao { get; set; }
     }
 

@@ -5,9 +5,9 @@ using System;
 
 namespace DevExpress.XtraEditors.Controls
 {
-    public enum PopupFilterMode { Default, StartsWith, Contains }
+    public enum PopupFilterMode { Contains }
 
-    public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
+    public enum TextEditStyles { Standard }
 
     public delegate void CloseUpEventHandler(object sender, CloseUpEventArgs e);
 

@@ -115,7 +115,7 @@ namespace DevExpress.XtraGrid.Views.Base
 
 namespace DevExpress.XtraGrid.Views.Grid
 {
-    public enum NewItemRowPosition { None, Top, Bottom }
+    public enum NewItemRowPosition { None, Bottom }
 
     public class GridOptionsBehavior
     {
@@ -359,7 +359,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 
             var info = new GridGroupRowInfo
             {
-                RowHandle = row.Handle,
                 Column = groupColumn,
                 GroupValueText = row.GroupValue?.ToString(),
                 GroupText = $"{groupColumn.GetCaption()}: {row.GroupValue}"
@@ -452,7 +451,6 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 
     public class GridGroupRowInfo
     {
-        public int RowHandle { get; internal set; }
         public GridColumn Column { get; internal set; }
         public string GroupValueText { get; internal set; }
         public string GroupText { get; set; }

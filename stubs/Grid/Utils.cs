@@ -6,7 +6,7 @@ using System.ComponentModel;
 
 namespace DevExpress.Utils
 {
-    public enum DefaultBoolean { True, False, Default }
+    public enum DefaultBoolean { True, False }
 
     /// <summary>Lets the owner replace a cell's tooltip text before it shows.</summary>
     public class ToolTipController : Component
