@@ -122,5 +122,37 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
             erp.ResetMappings();
             Assert.Equal(new[] { "TEC" }, erp.Positions.Select(i => i.From));
         }
+
+        [Fact]
+        public void ARecordFollowsOnlyItsCurrentParentAndShowsItsStoredKeyWithoutOne()
+        {
+            foreach (var type in typeof(Contract).Assembly.GetTypes().Where(t => t.Namespace == typeof(Contract).Namespace && !t.IsAbstract))
+                foreach (var parent in new[] { typeof(Contract), typeof(Employee) })
+                {
+                    var link = type.GetProperty(parent.Name);
+                    var inner = type.GetProperty("Inner" + parent.Name + "Key");
+                    if (link?.PropertyType != parent || inner == null || type.GetProperty("Selected") == null)
+                        continue;
+                    object record = Activator.CreateInstance(type), old = Activator.CreateInstance(parent), current = Activator.CreateInstance(parent);
+                    bool Selected(object o) => (bool)o.GetType().GetProperty("Selected").GetValue(o);
+                    void Select(object o, bool value) => o.GetType().GetProperty("Selected").SetValue(o, value);
+                    inner.SetValue(record, "E009-01");
+                    Assert.Equal("E009-01", type.GetProperty(parent.Name + "Key").GetValue(record));
+
+                    link.SetValue(record, old);
+                    link.SetValue(record, current);
+                    Select(record, true);
+                    Select(old, true);
+                    Select(old, false);
+                    Assert.True(Selected(record), type.Name);
+                    Select(current, true);
+                    Select(current, false);
+                    Assert.False(Selected(record), type.Name);
+
+                    link.SetValue(record, null);
+                    Select(current, true);
+                    Assert.False(Selected(record), type.Name);
+                }
+        }
     }
 }

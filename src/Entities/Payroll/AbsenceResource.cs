@@ -14,10 +14,11 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
     public class AbsenceResource : INotifyPropertyChanged, ISelectable
     {
         /// <summary>
-        /// Parent contract; ContractKey and Company both read through it and throw while it is
-        /// null.
+        /// Parent contract; Company reads through it and throws while it is null, ContractKey
+        /// falls back to the stored key.
         /// </summary>
         Contract _contract;
+        PropertyChangedEventHandler _contractChanged;
         bool _imported;
 
         DateTime? _startDate;
@@ -82,12 +83,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 
             set
             {
+                if (_contract != null) _contract.PropertyChanged -= _contractChanged;
                 _contract = value;
                 RaisePropertyChanged("ContractKey");
 
-                // Subscribed on every set and never removed, so reassigning adds another handler;
-                // a null contract throws here.
-                _contract.PropertyChanged += delegate (object sender, PropertyChangedEventArgs e)
+                // The previous contract's handler was removed above; a null contract detaches.
+                if (_contract != null) _contract.PropertyChanged += _contractChanged = delegate (object sender, PropertyChangedEventArgs e)
                 {
                     if (AppConfiguration.Environment.AutoSelectDependencies)
                     {
@@ -115,7 +116,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         {
             get
             {
-                return Contract.ContractKey;
+                return InnerContractKey;
             }
         }
 

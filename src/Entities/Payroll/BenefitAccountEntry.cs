@@ -43,6 +43,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 
         #region Atributos 
         private Contract _contract;
+        private PropertyChangedEventHandler _contractChanged;
         private decimal _credit;
         private decimal _debit;
         private bool _imported;
@@ -73,7 +74,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         [System.ComponentModel.DisplayName("Contrato")]
         [System.ComponentModel.Category("Geral")]
         [JsonProperty("contract")]
-        public string ContractKey => Contract.ContractKey;
+        public string ContractKey => InnerContractKey;
 
         /// <summary>
         /// Contrato
@@ -93,14 +94,14 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         public Contract Contract
         {
             get { return _contract; }
-            // Setting null throws when the handler is attached. Handlers pile up when the contract
-            // is reassigned, and the earlier contracts keep sending changes.
+            // The previous contract's handler is removed first, and null detaches the entry.
             set
             {
+                if (_contract != null) _contract.PropertyChanged -= _contractChanged;
                 _contract = value;
                 // Raised before subscribing, so the grid refreshes the shown contract key at once.
                 RaisePropertyChanged(nameof(ContractKey));
-                _contract.PropertyChanged += (sender, e) =>
+                if (_contract != null) _contract.PropertyChanged += _contractChanged = (sender, e) =>
                 {
                     // The contract's selection state is copied into this entry, and the Selected
                     // setter's equality check stops the echo.

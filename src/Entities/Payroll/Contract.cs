@@ -54,6 +54,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         }
 
         private Employee _employee;
+        private PropertyChangedEventHandler _employeeChanged;
 
         private string _company;
 
@@ -78,27 +79,23 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         { get => _employee;
             set
             {
+                if (_employee != null) _employee.PropertyChanged -= _employeeChanged;
                 _employee = value;
 
                 // The key is the employee's ToString() with "-01" appended, so each employee maps
                 // to exactly one contract key. Any ContractKey set earlier is overwritten.
                 _contractKey = $"{_employee}-01";
 
-                // A new handler is attached on every assignment and none is ever removed.
-                // Assigning the same employee twice makes each employee event run twice, and a
-                // replaced employee keeps this contract alive and still drives its selection.
-                // Assigning null throws here, because the key was already built and the
-                // subscription dereferences the field.
-                _employee.PropertyChanged += (sender, e) =>
+                // The previous employee's handler was removed above; null detaches the contract.
+                if (_employee != null) _employee.PropertyChanged += _employeeChanged = (sender, e) =>
                 {
                     // Together with the Selected setter this forms a loop: contract selects
                     // employee, employee notifies, contract copies it back. It stops because both
                     // setters act only when the value really changes.
                     if (AppConfiguration.Environment.AutoSelectDependencies && e.PropertyName == nameof(Selected))
                     {
-                        // The captured value is the employee passed to this setter, not the
-                        // current _employee. After a reassignment, older handlers copy the
-                        // selection state of the employee they were attached to.
+                        // The captured value is the employee passed to this setter, whose
+                        // handler is the only one attached.
                         Selected = value.Selected;
                     }
 
@@ -121,7 +118,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         [Key]
         [Category("Geral")]
         [JsonProperty("employee")]
-        public string EmployeeKey { get => Employee.EmployeeKey; }
+        public string EmployeeKey { get => InnerEmployeeKey; }
 
         [Browsable(false)]
         public string BaseEntityKey

@@ -63,7 +63,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         [DisplayName("Contrato")]
         [Key]
         [Category("Geral")]
-        public string ContractKey => Contract.ContractKey;
+        public string ContractKey => InnerContractKey;
 
         [JsonProperty("employee")]
 
@@ -94,6 +94,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 
         private bool _imported;
         private Contract _contract;
+        private PropertyChangedEventHandler _contractChanged;
         private DateTime? _startDate;
         private string _dimensionAllocation;
         private string _innerContractKey;
@@ -111,11 +112,11 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
             get { return _contract; }
             set
             {
+                if (_contract != null) _contract.PropertyChanged -= _contractChanged;
                 _contract = value;
                 RaisePropertyChanged("ContractKey");
-                // A handler is added on every assignment and never removed, so reassigning the
-                // same contract stacks handlers; a null value throws here.
-                _contract.PropertyChanged += (sender, e) =>
+                // The previous contract's handler was removed above; a null value detaches.
+                if (_contract != null) _contract.PropertyChanged += _contractChanged = (sender, e) =>
                 {
                     if (AppConfiguration.Environment.AutoSelectDependencies && e.PropertyName == "Selected")
                     {

@@ -18,6 +18,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         /// </summary>
         bool _imported;
         Contract _contract;
+        PropertyChangedEventHandler _contractChanged;
         DateTime? _startDate;
         DateTime? _endDate;
         string _schedule;
@@ -107,7 +108,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         {
             get
             {
-                return Contract.ContractKey;
+                return InnerContractKey;
             }
         }
 
@@ -173,9 +174,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
             {
                 // Clamps the start to the contract's hiring date: a schedule starting 2020-01-01
                 // on a contract hired 2020-03-01 reports 2020-03-01. With no contract the stored
-                // date is returned. With a contract but no stored date, GetValueOrDefault
-                // evaluates _startDate.Value first and throws InvalidOperationException.
-                return (_startDate.GetValueOrDefault(_contract?.HiringDate ?? _startDate.Value) < _contract?.HiringDate) ? new DateTime?(_contract.HiringDate) : _startDate;
+                // date is returned, and with neither the start stays empty.
+                return (_startDate.GetValueOrDefault(_contract?.HiringDate ?? default(DateTime)) < _contract?.HiringDate) ? new DateTime?(_contract.HiringDate) : _startDate;
             }
 
             set
@@ -216,12 +216,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 
             set
             {
+                if (_contract != null) _contract.PropertyChanged -= _contractChanged;
                 _contract = value;
                 RaisePropertyChanged("ContractKey");
 
-                // Subscribed on every set and never removed, so reassigning stacks handlers; a
-                // null contract throws here.
-                _contract.PropertyChanged += delegate (object sender, PropertyChangedEventArgs e)
+                // The previous contract's handler was removed above; a null contract detaches.
+                if (_contract != null) _contract.PropertyChanged += _contractChanged = delegate (object sender, PropertyChangedEventArgs e)
                 {
                     if (AppConfiguration.Environment.AutoSelectDependencies)
                     {

@@ -49,6 +49,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 
         #region Atributos 
         private Contract _contract;
+        private PropertyChangedEventHandler _contractChanged;
         private string _benefitAccountType;
         private CustomTimingEnumeration _timing;
         private DateTime _periodStart;
@@ -72,7 +73,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         [Key]
         [System.ComponentModel.Category("Geral")]
         [JsonIgnore]
-        public string ContractKey => Contract.ContractKey;
+        public string ContractKey => InnerContractKey;
 
         [System.ComponentModel.Browsable(false)]
         [JsonIgnore]
@@ -89,13 +90,13 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         public Contract Contract
         {
             get { return _contract; }
-            // Setting null throws on the subscription line, and every reassignment leaves the
-            // earlier handler attached to the old contract.
+            // The previous contract's handler is removed first, and null detaches the record.
             set
             {
+                if (_contract != null) _contract.PropertyChanged -= _contractChanged;
                 _contract = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ContractKey)));
-                _contract.PropertyChanged += (sender, e) =>
+                if (_contract != null) _contract.PropertyChanged += _contractChanged = (sender, e) =>
                 {
                     // The contract's selection is mirrored into this record; the equality check in
                     // Selected ends the cycle.

@@ -64,7 +64,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
     [Key]
     [Category("Geral")]
     [JsonIgnore]
-    public string ContractKey => this.Contract.ContractKey;
+    public string ContractKey => InnerContractKey;
 
     private string _innerContractKey;
     /// <summary>
@@ -91,6 +91,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
     }
 
     private Contract _contract;
+    private PropertyChangedEventHandler _contractChanged;
     /// <summary>
     /// Classe de referencia: Contrato
     /// </summary>
@@ -102,11 +103,11 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
       get { return _contract; }
       set
       {
-        // The setter dereferences the new value, so assigning null throws; each assignment adds
-        // one more handler to that contract and never removes the earlier ones.
+        // The previous contract's handler is removed first, and null detaches the entry.
+        if (_contract != null) _contract.PropertyChanged -= _contractChanged;
         _contract = value;
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ContractKey"));
-        _contract.PropertyChanged += (sender, e) =>
+        if (_contract != null) _contract.PropertyChanged += _contractChanged = (sender, e) =>
         {
           // Mirrors the contract's selection onto this entry in both directions, so clearing the
           // contract clears the entry too.

@@ -50,9 +50,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         {
             get
             {
-                // Throws when Contract is null, so it may only be read once Contract has been
-                // assigned; InnerContractKey is the null-tolerant form.
-                return Contract.ContractKey;
+                // Falls back to the stored key while no Contract is assigned.
+                return InnerContractKey;
             }
         }
 
@@ -233,6 +232,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         /// </summary>
         private bool _selecionado = true;
         private Contract _contract;
+        private PropertyChangedEventHandler _contractChanged;
         private string _contractType;
         private ContractLineStateEnumeration _contractLineState;
         private DateTime _startDate;
@@ -262,12 +262,11 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
             }
             set
             {
+                if (_contract != null) _contract.PropertyChanged -= _contractChanged;
                 _contract = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ContractKey"));
-                // Every assignment adds a new handler and none is ever removed, so reassigning
-                // Contract leaves the earlier contracts still driving this line. Assigning null
-                // throws here after the field and event have been updated.
-                _contract.PropertyChanged += (sender, e) =>
+                // The previous contract's handler was removed above; null detaches the line.
+                if (_contract != null) _contract.PropertyChanged += _contractChanged = (sender, e) =>
                 {
                     // The lambda reads value, the contract captured at assignment, not the current
                     // Contract property.

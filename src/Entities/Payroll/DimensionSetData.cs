@@ -18,6 +18,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         /// or serialized.
         /// </summary>
         Contract _contract;
+        PropertyChangedEventHandler _contractChanged;
         bool _imported;
         string _innerContractKey;
         /// <summary>
@@ -74,14 +75,14 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 
             set
             {
+                if (_contract != null) _contract.PropertyChanged -= _contractChanged;
                 _contract = value;
                 // ContractKey has no setter and is derived from the contract, so the change is
                 // announced under that name.
                 RaisePropertyChanged("ContractKey");
 
-                // The handler is added on every set and never removed; assigning a contract twice
-                // subscribes twice. A null value throws here.
-                _contract.PropertyChanged += delegate (object sender, PropertyChangedEventArgs e)
+                // The previous contract's handler was removed above; a null value detaches.
+                if (_contract != null) _contract.PropertyChanged += _contractChanged = delegate (object sender, PropertyChangedEventArgs e)
                 {
                     if (AppConfiguration.Environment.AutoSelectDependencies)
                     {
@@ -110,9 +111,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         {
             get
             {
-                // Throws NullReferenceException when no contract is set; use InnerContractKey
-                // where the contract may be missing.
-                return Contract.ContractKey;
+                // Falls back to the stored key when no contract is set.
+                return InnerContractKey;
             }
         }
 

@@ -14,9 +14,10 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
     public class EmployeeEducationsResource : INotifyPropertyChanged, ISelectable
     {
         /// <summary>
-        /// Parent employee; EmployeeKey reads through it and throws while it is null.
+        /// Parent employee; EmployeeKey reads through it and falls back to the stored key.
         /// </summary>
         Employee _employee;
+        PropertyChangedEventHandler _employeeChanged;
 
         string _education;
         DateTime? _obtainedDate;
@@ -70,12 +71,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 
             set
             {
+                if (_employee != null) _employee.PropertyChanged -= _employeeChanged;
                 _employee = value;
                 RaisePropertyChanged("EmployeeKey");
 
-                // Subscribed on every set and never removed, so reassigning stacks handlers; a
-                // null employee throws here.
-                _employee.PropertyChanged += delegate (object sender, PropertyChangedEventArgs e)
+                // The previous employee's handler was removed above; a null employee detaches.
+                if (_employee != null) _employee.PropertyChanged += _employeeChanged = delegate (object sender, PropertyChangedEventArgs e)
                 {
                     if (AppConfiguration.Environment.AutoSelectDependencies)
                     {
@@ -103,7 +104,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
             // JsonIgnore: the employee key is not part of the serialized education payload.
             get
             {
-                return Employee.EmployeeKey;
+                return InnerEmployeeKey;
             }
         }
 

@@ -52,6 +52,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         #endregion
 
         private Contract _contract;
+        private PropertyChangedEventHandler _contractChanged;
 
         [Browsable(false), JsonIgnore, XmlIgnore]
         public Contract Contract
@@ -59,12 +60,11 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
             get { return _contract; }
             set
             {
-                // A null contract throws on the subscription below. Each assignment adds another
-                // handler and never removes the old one, so a replaced contract keeps updating
-                // this row.
+                // The previous contract's handler is removed first, and null detaches the row.
+                if (_contract != null) _contract.PropertyChanged -= _contractChanged;
                 _contract = value;
                 RaisePropertyChanged("ContractKey");
-                _contract.PropertyChanged += (sender, e) =>
+                if (_contract != null) _contract.PropertyChanged += _contractChanged = (sender, e) =>
                 {
                     // The lambda reads the captured value, not the current _contract, so it
                     // mirrors the contract assigned in this call.
@@ -77,7 +77,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         }
 
         [DisplayName("Contrato"), Category("Geral"), JsonProperty("contract"), Key]
-        public virtual string ContractKey { get { return Contract.ContractKey; } }
+        public virtual string ContractKey { get { return InnerContractKey; } }
 
         private string _innerContractKey;
 

@@ -17,6 +17,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
     public class TaxDataContractPeriod : INotifyPropertyChanged, ISelectable
     {
         private Contract _contract;
+        private PropertyChangedEventHandler _contractChanged;
         private string _innerContractKey;
         private bool _imported;
         /// <summary>
@@ -56,11 +57,11 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
             get { return _contract; }
             set
             {
-                // A null contract throws on the subscription below. Each assignment adds another
-                // handler and never removes the old one.
+                // The previous contract's handler is removed first, and null detaches the row.
+                if (_contract != null) _contract.PropertyChanged -= _contractChanged;
                 _contract = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ContractKey"));
-                _contract.PropertyChanged += (sender, e) =>
+                if (_contract != null) _contract.PropertyChanged += _contractChanged = (sender, e) =>
                 {
 
                     // The lambda mirrors the selection of the contract captured in this call.
@@ -72,7 +73,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 
 
         [DisplayName("Contrato"), Category("Geral"), JsonProperty("contract"), Key]
-        public string ContractKey { get { return Contract.ContractKey; } }
+        public string ContractKey { get { return InnerContractKey; } }
 
         [JsonIgnore, Browsable(false)]
         public string InnerContractKey

@@ -53,6 +53,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 		#region Atributos
 
 		private Contract _contract;
+		private PropertyChangedEventHandler _contractChanged;
 		private bool _imported;
 		private string _innerContractKey;
 		private string _tainingArea;
@@ -108,13 +109,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 		public Contract Contract
 		{
 			get { return _contract; }
-			// A null value throws when the handler is attached. Each assignment adds another
-			// handler to the new contract and never removes the old one, so the old contract keeps
-			// driving this record.
+			// The previous contract's handler is removed first, and null detaches the record.
 			set
 			{
+				if (_contract != null) _contract.PropertyChanged -= _contractChanged;
 				_contract = value;
-				_contract.PropertyChanged += (sender, e) =>
+				if (_contract != null) _contract.PropertyChanged += _contractChanged = (sender, e) =>
 				{
 					// With auto-select on, the contract's Selected flows down to this record both
 					// ways, so clearing the contract also clears its records.
@@ -135,7 +135,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 		[Key]
 		[System.ComponentModel.Category("Geral")]
 		[JsonProperty("contract")]
-		public virtual string ContractKey => Contract.ContractKey;
+		public virtual string ContractKey => InnerContractKey;
 
 		/// <summary>
 		/// Contrato Interno
