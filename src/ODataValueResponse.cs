@@ -25,7 +25,7 @@ namespace Ixriren.HumanResources.GotoPayroll
 
             // Unlike ODataResponse, the parameter name is added here, so callers pass only the
             // field list. The address ends with $count=true instead of $inlinecount.
-            selectFields = string.Format("select={0}", selectFields);
+            selectFields = string.Format("$select={0}", selectFields);
 
             var otherFields2 = "";
 

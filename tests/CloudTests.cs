@@ -24,6 +24,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
             ProgressForm.ExecuteAsync(async (p, a) => subscriptions = await context.GetSubscriptionsAsync(a.Token), cloud.Owner, "Cloud");
 
             Assert.Equal(new[] { "demo", "exemplo" }, subscriptions.Select(s => s.SubscriptionKey));
+            Assert.StartsWith("appinstances/odata?$select=Key&", ODataValueResponse<Subscription>.OdataUrl("appinstances", "Key", null));
             Assert.True(Settings.Default.Token.ValidUntil > DateTime.Now.AddMinutes(30));
         }
 

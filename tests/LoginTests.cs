@@ -43,6 +43,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
             Assert.Equal(new[] { "DEMO", "OUTRA" }, companies.Select(c => c.Codigo));
             Assert.Equal("Pequena e média empresa", companies[0].Categoria);
             Assert.Equal(2, Field<ComboBox>(parameters, "cmbPeopleCompanies").Items.Count);
+            Assert.Empty(Helpers.ProductHelper.GetInstances(101, LinhaProdutos.lpEvolution));
         }
 
         [Fact]

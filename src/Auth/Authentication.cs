@@ -191,8 +191,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Auth
             ConsoleHelper.WriteInformation($"Requesting access token: {tokenEndpointUri}");
             ConsoleHelper.WriteInformation($"device_code: {authResponse.DeviceCode}");
 
-            // The server's interval is used unchanged; a "slow_down" reply is waited out with the
-            // same delay.
+            // The server's interval is used, and each "slow_down" reply lengthens it by five
+            // seconds, as the device flow asks.
             int pollingDelay = authResponse.Interval;
             while (!cancelationsToken.IsCancellationRequested)
             {
@@ -224,6 +224,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Auth
                         errorResponse!.Error.Equals("slow_down"))
                     {
                         ConsoleHelper.WriteInformation($"{errorResponse.Error}. Waiting...");
+                        if (errorResponse.Error.Equals("slow_down")) pollingDelay += 5;
                         await Task.Delay(TimeSpan.FromSeconds(pollingDelay));
                         continue;
                     }

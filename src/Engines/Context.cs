@@ -257,7 +257,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
             Mapp mappData = null;
             try
             {
-                using (var reader = new FileStream(dataFile, FileMode.Open))
+                using (var reader = new FileStream(dataFile, FileMode.Open, FileAccess.Read))
                 {
                     var serializer = new XmlSerializer(typeof(Context));
                     mappData = (serializer.Deserialize(reader) as Context).MappData;
@@ -288,7 +288,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
             Context dataProcess = null;
             try
             {
-                using (var reader = new FileStream(dataFile, FileMode.Open))
+                using (var reader = new FileStream(dataFile, FileMode.Open, FileAccess.Read))
                 {
                     var serializer = new XmlSerializer(typeof(Context));
                     dataProcess = serializer.Deserialize(reader) as Context;

@@ -188,7 +188,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
             // A null message writes nothing to the console and only raises the progress event, so
             // the bar moves before this contract's work begins.
             WriteLine(null);
-            this.progressCounter++;
+            Interlocked.Increment(ref this.progressCounter);
 
             if (!await ImportEmployeeAsync(item.Employee, cancellation)) return;
             if (!await ImportContractAsync(item, cancellation)) return;

@@ -621,7 +621,7 @@ ORDER BY EmployeeKey, Deduction, EarningNature
 		ContractType,
 		ContractLineState,
 		DataAdmissao,
-		StartDate = ISNULL(DATEADD(DD, 1, LAG(COALESCE(EndDate, EstimatedEndDate), 1, null) OVER (PARTITION BY EmployeeKey ORDER BY EmployeeKey)), ISNULL(StartDate, DataAdmissao)),
+		StartDate = ISNULL(DATEADD(DD, 1, LAG(COALESCE(EndDate, EstimatedEndDate), 1, null) OVER (PARTITION BY EmployeeKey ORDER BY Ordem)), ISNULL(StartDate, DataAdmissao)),
 		Duration,
 		EstimatedEndDate,
 		EmployeeExpiryPriorNotice,
@@ -692,7 +692,7 @@ ORDER BY
 				Earning = CASE WHEN F.CodAlimDiasProc IS NOT NULL THEN RTRIM(LTRIM(F.CodAlimDiasProc))
 							ELSE CASE F.SubsAlim1 
 									WHEN 2 THEN RTRIM(LTRIM(P.CodSubsAlim3))
-									ELSE RTRIM(LTRIM(P.CodSubsAlim3))
+									ELSE RTRIM(LTRIM(P.CodSubsAlim2))
 								END
 						END, -- Mapeamento entre as Remunerações
 				PeriodStart = CASE WHEN CAST('$$YEAR$$-$$MONTH$$-01' AS datetime) <= F.DataAdmissao THEN F.DataAdmissao ELSE '$$YEAR$$-$$MONTH$$-01' END,
@@ -937,7 +937,7 @@ GROUP BY EmployeeKey,
 			Earning = CASE WHEN F.CodAlimDiasProc IS NOT NULL THEN RTRIM(LTRIM(F.CodAlimDiasProc))
 						ELSE CASE F.SubsAlim1 
 								WHEN 2 THEN RTRIM(LTRIM(P.CodSubsAlim3))
-								ELSE RTRIM(LTRIM(P.CodSubsAlim3))
+								ELSE RTRIM(LTRIM(P.CodSubsAlim2))
 							END
 					END -- Mapeamento entre as Remunerações
 		FROM Funcionarios F

@@ -48,9 +48,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Helpers
             // key.
             if (versao == 101)
             {
-                // Throws ArgumentNullException when the path variable is unset or the line is
-                // unsupported, because the lookup returns null.
-                return RegistryHelper.PrimaveraInstancesV1010(linha).ToList();
+                // An unset path variable or an unsupported line gives no instances.
+                return RegistryHelper.PrimaveraInstancesV1010(linha)?.ToList() ?? new List<string>();
             }
 
             // An empty instance makes this open the product key itself, and its subkeys are listed
