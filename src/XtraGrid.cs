@@ -33,6 +33,7 @@ namespace Ixriren.HumanResources.GotoPayroll
         private ToolStripMenuItem exportarExcelToolStripMenuItem;
         private readonly GridControl gridControl1;
         private readonly GridView gridView1;
+        private RowObjectCustomDrawEventHandler groupRowDrawer;
         public event EventHandler SelectionChanged;
 
         public XtraGrid()
@@ -281,9 +282,9 @@ namespace Ixriren.HumanResources.GotoPayroll
             }
             else if (e.ClickedItem == inverterToolStripMenuItem)
             {
-                // Inverting toggles each collected item once, so an item listed twice by
-                // GetSelectables ends up unchanged.
-                GetSelectables().ForEach(s => s.Selected = !s.Selected);
+                // Inverting toggles each collected item once, also one listed twice by
+                // GetSelectables.
+                GetSelectables().Distinct().ToList().ForEach(s => s.Selected = !s.Selected);
             }
             else if (e.ClickedItem == exportarExcelToolStripMenuItem)
             {
@@ -469,6 +470,7 @@ namespace Ixriren.HumanResources.GotoPayroll
             gridView1.Columns[propName].Group();
 
             this.gridView1.OptionsView.ShowGroupPanel = true;
+            gridView1.CustomDrawGroupRow -= groupRowDrawer;
 
             // The percentage check only applies when the bound data is a BindingList of
             // DimensionSetData; any other source is grouped without it.
@@ -476,9 +478,8 @@ namespace Ixriren.HumanResources.GotoPayroll
             if (dataSource != null)
             {
                 // The handler captures this binding list, so later edits to the same list are
-                // reflected when groups are redrawn, but a list assigned later through DataSource
-                // is not seen.
-                gridView1.CustomDrawGroupRow += (s, e) => {
+                // reflected when groups are redrawn; grouping again replaces it.
+                gridView1.CustomDrawGroupRow += groupRowDrawer = (s, e) => {
                     GridGroupRowInfo info = e.Info as GridGroupRowInfo;
                     // The group value is compared with ContractKey, so this colouring only makes
                     // sense when grouping by the contract key column; a group whose rows total

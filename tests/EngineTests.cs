@@ -130,10 +130,14 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
             var vacations = Read(engine.GetVacations,
                 new { EmployeeKey = "E1", AbsenceType = "FER", StartDate = "2026-12-01", EndDate = "2026-12-02", Duration = 2, Unit = 2 },
                 new { EmployeeKey = "E1", AbsenceType = "FER", StartDate = "2026-12-03", EndDate = "2026-12-03", Duration = 1, Unit = 2 },
-                new { EmployeeKey = "E1", AbsenceType = "FER", StartDate = "2026-12-10", EndDate = "2026-12-10", Duration = 1, Unit = 2 });
+                new { EmployeeKey = "E1", AbsenceType = "FER", StartDate = "2026-12-10", EndDate = "2026-12-10", Duration = 1, Unit = 2 },
+                new { EmployeeKey = "E1", AbsenceType = "LIC", StartDate = "2026-12-20", Duration = 2, Unit = 2 },
+                new { EmployeeKey = "E1", AbsenceType = "LIC", StartDate = "2026-12-21", EndDate = "2026-12-21", Duration = 1, Unit = 2 },
+                new { EmployeeKey = "E2", AbsenceType = "FER", StartDate = "2026-11-02", EndDate = "2026-11-04", Duration = 3, Unit = 2 });
 
-            Assert.Equal(new[] { (new DateTime(2026, 12, 1), new DateTime(2026, 12, 3)), (new DateTime(2026, 12, 10), new DateTime(2026, 12, 10)) },
-                vacations.Select(v => (v.StartDate.Value, v.EndDate.Value)));
+            Assert.Equal(new (DateTime, DateTime?, decimal?)[] { (new DateTime(2026, 12, 1), new DateTime(2026, 12, 3), 3), (new DateTime(2026, 12, 10), new DateTime(2026, 12, 10), 1),
+                (new DateTime(2026, 12, 20), null, 2), (new DateTime(2026, 12, 21), new DateTime(2026, 12, 21), 1), (new DateTime(2026, 11, 2), new DateTime(2026, 11, 4), 3) },
+                vacations.Select(v => (v.StartDate.Value, v.EndDate, v.Duration)));
         }
 
         [Fact]

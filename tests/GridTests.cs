@@ -77,15 +77,23 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
             using (form)
             {
                 Assert.Contains("Centro de Custo (Centro de Custo)", grid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText));
-                grid.ClearSelection();
-                using (var image = new Bitmap(grid.Width, grid.Height))
+                bool Coloured(int row)
                 {
-                    grid.DrawToBitmap(image, new Rectangle(Point.Empty, grid.Size));
-                    var firstGroup = grid.GetRowDisplayRectangle(0, false);
-                    var secondGroup = grid.GetRowDisplayRectangle(3, false);
-                    Assert.Equal(Color.BlanchedAlmond.ToArgb(), image.GetPixel(firstGroup.Right - 5, firstGroup.Top + 5).ToArgb());
-                    Assert.NotEqual(Color.BlanchedAlmond.ToArgb(), image.GetPixel(secondGroup.Right - 5, secondGroup.Top + 5).ToArgb());
+                    grid.ClearSelection();
+                    using (var image = new Bitmap(grid.Width, grid.Height))
+                    {
+                        grid.DrawToBitmap(image, new Rectangle(Point.Empty, grid.Size));
+                        var group = grid.GetRowDisplayRectangle(row, false);
+                        return image.GetPixel(group.Right - 5, group.Top + 5).ToArgb() == Color.BlanchedAlmond.ToArgb();
+                    }
                 }
+                Assert.True(Coloured(0));
+                Assert.False(Coloured(3));
+
+                page.xtraGrid1.DataSource = new BindingList<DimensionSetData> { new DimensionSetData { Contract = first, Percentage = 60 }, new DimensionSetData { Contract = first, Percentage = 40 } };
+                page.xtraGrid1.GroupBy("ContractKey");
+                Application.DoEvents();
+                Assert.False(Coloured(0));
             }
         }
     }

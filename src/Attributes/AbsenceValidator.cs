@@ -232,7 +232,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
 
                     if (current.Unit == UnitEnumeration.Days)
                     {
-                        current.Duration = 1;
+                        // Inclusive days of its own period, as for a merged one.
+                        current.Duration = current.EndDate == null ? current.Duration : (decimal)((current.EndDate - current.StartDate).Value.Days + 1);
                     }
                 }
 
@@ -242,8 +243,9 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                 {
                     // Periods count as adjacent when the next one starts no later than the day
                     // after the current end. An end on the 5th merges with a start on the 6th.
-                    // Merged records are dropped, and the first record is changed in place.
-                    if (previous.Current.StartDate <= current.EndDate.Value.AddDays(1))
+                    // Merged records are dropped, and the first record is changed in place. A
+                    // period without an end date merges with nothing.
+                    if (previous.Current.StartDate <= current.EndDate?.AddDays(1) && previous.Current.EndDate != null)
                     {
                         // Max stops a contained period from shortening the current one.
                         current.EndDate = Extensions.Max(previous.Current.EndDate.Value, current.EndDate.Value);

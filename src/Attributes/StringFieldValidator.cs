@@ -12,6 +12,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
@@ -69,7 +70,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                         string notes = await ValidateCore<T>(x, propertiesToValidate, itemTypeName, _context);
 
                         // Progress is the percentage of items done: the 3rd of 12 gives 25.
-                        p.Invoke(x, new ProgressChangedEventArgs((int)((decimal)(++currentProgress) * 100 / (decimal)items.Count), notes));
+                        p.Invoke(x, new ProgressChangedEventArgs((int)((decimal)Interlocked.Increment(ref currentProgress) * 100 / (decimal)items.Count), notes));
                     });
                 }
                 else

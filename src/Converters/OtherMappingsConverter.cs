@@ -27,8 +27,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Converters
             if (att is not SourceAttribute s) return base.ConvertFrom(context, culture, value);
 
             // Text whose key is not in the source list turns into null, clearing the value. A
-            // Source missing from Mapp.Items makes the indexer throw.
-            if (!Mapp.Items[s.Source].Any(e => e.Key == value.ToString().GetKey()))
+            // Source missing from Mapp.Items converts normally, as it offers no drop-down.
+            if (Mapp.Items.ContainsKey(s.Source) && !Mapp.Items[s.Source].Any(e => e.Key == value.ToString().GetKey()))
                 return null;
 
             return base.ConvertFrom(context, culture, value);

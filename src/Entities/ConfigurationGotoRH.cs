@@ -255,13 +255,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
             timer.Start();
             if (Ixriren.HumanResources.GotoPayroll.AppConfiguration.Environment.Parallel)
             {
-                // In parallel mode index is incremented from several continuations without
-                // synchronisation.
+                // In parallel mode index is incremented from several continuations, so atomically.
                 await items.ForEachAsync(100, async (target) =>
                 {
                     await target.ValidateMappingsAsync(_context, callback =>
                     {
-                        index++;
+                        Interlocked.Increment(ref index);
                         // Percent is 100 / count * index; with count 40 and index 10 this reports
                         // 25.
                         progressDispatcher?.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / count * index), callback));
@@ -371,15 +370,14 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
         {
             get
             {
-                // Both accessors push the stored flag onto current items; the setter does so
-                // before assigning, so items added later pick up the new value only on the next
-                // access.
+                // Both accessors push the flag onto current items, so items added later pick it
+                // up on the next access.
                 ForEach(e => e.IsEditable = this._canEditItems);
                 return _canEditItems;
             }
             set
             {
-                ForEach(e => e.IsEditable = this._canEditItems);
+                ForEach(e => e.IsEditable = value);
                 this._canEditItems = value;
             }
         }

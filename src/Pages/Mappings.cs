@@ -814,13 +814,13 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
           From = "001",
           Description = "Tranche Completa-Mês Subsídio",
           To = "CS003",
-          TargetDescription = "Subsídio Férias com débito no mês do subsídio"
+          TargetDescription = "Subsídio Natal com débito no mês do subsídio"
         });
 
         this._context.DefaultMappData.BenefitAccountsSubNatal.Add(new MappItem
         {
           From = "004",
-          Description = "Tranche Completa-Mês Subsídio",
+          Description = "50% Duodécimos + 50% Completa - Mês Subsídio",
           To = "SNATAL_5050",
           TargetDescription = "Subsídio Natal com debito a 50% proporcional e 50% no mês subsídio"
         });

@@ -24,12 +24,13 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
         }
 
         /// <summary>
-        /// Every navigation inside the embedded browser is cancelled and its URL is handed to
-        /// Process.Start. Links therefore open outside the wizard, and the start page stays on
-        /// screen.
+        /// Every navigation inside the embedded browser but the blank page that loads the
+        /// DocumentText is cancelled and its URL is handed to Process.Start. Links therefore open
+        /// outside the wizard, and the start page stays on screen.
         /// </summary>
         private void RichTextBox1_Navigating(object sender, WebBrowserNavigatingEventArgs e)
         {
+            if (e.Url.AbsoluteUri == "about:blank") return;
             e.Cancel = true;
             System.Diagnostics.Process.Start(e.Url.AbsoluteUri);
         }
