@@ -138,6 +138,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Tests
                     void Select(object o, bool value) => o.GetType().GetProperty("Selected").SetValue(o, value);
                     inner.SetValue(record, "E009-01");
                     Assert.Equal("E009-01", type.GetProperty(parent.Name + "Key").GetValue(record));
+                    if (type != typeof(TaxDataContractPeriod)) Newtonsoft.Json.JsonConvert.SerializeObject(record);
 
                     link.SetValue(record, old);
                     link.SetValue(record, current);

@@ -14,7 +14,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
     public class AbsenceResource : INotifyPropertyChanged, ISelectable
     {
         /// <summary>
-        /// Parent contract; Company reads through it and throws while it is null, ContractKey
+        /// Parent contract; Company reads through it and is null without it, ContractKey
         /// falls back to the stored key.
         /// </summary>
         Contract _contract;
@@ -261,9 +261,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         {
             get
             {
-                // Serialized as "company" from the contract; serializing without a contract
-                // throws.
-                return Contract.Company;
+                // Serialized as "company" from the contract; without a contract it is null.
+                return Contract?.Company;
             }
         }
 

@@ -60,13 +60,13 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 
 
         /// <summary>
-        /// Throws when no contract is set.
+        /// Null when no contract is set.
         /// </summary>
         [System.ComponentModel.DisplayName("Empresa")]
         [System.ComponentModel.Category("Geral")]
         [System.ComponentModel.Browsable(false)]
         [JsonProperty("company")]
-        public string Company => Contract.Company;
+        public string Company => Contract?.Company;
 
         /// <summary>
         /// Contrato

@@ -45,7 +45,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         [DisplayName("Empresa")]
         [Category("Geral")]
         [Browsable(false)]
-        public string Company => Contract.Company;
+        public string Company => Contract?.Company;
 
         [Browsable(false)]
         public string ContractDimensionKey
@@ -70,7 +70,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         [DisplayName("Colaborador")]
         [Key]
         [Category("Geral")]
-        public string EmployeeKey => (Contract.EmployeeKey);
+        public string EmployeeKey => (Contract?.EmployeeKey);
 
         [JsonProperty("contractDimensionKeySegments")]
         public IList<String> ContractDimensionKeySegments { get; set; }

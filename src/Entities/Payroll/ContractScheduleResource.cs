@@ -73,8 +73,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         {
             get
             {
-                // Read from the contract and throws while none is set.
-                return Contract.Company;
+                // Read from the contract and null while none is set.
+                return Contract?.Company;
             }
         }
 

@@ -67,7 +67,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         [System.ComponentModel.Category("Geral")]
         [System.ComponentModel.Browsable(false)]
         [JsonProperty("company")]
-        public string Company => Contract.Company;
+        public string Company => Contract?.Company;
 
         [System.ComponentModel.DisplayName("Contrato")]
         [Key]

@@ -55,7 +55,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
     [Category("Geral")]
     [Browsable(false)]
     [JsonIgnore]
-    public string Company => this.Contract.Company;
+    public string Company => this.Contract?.Company;
 
     /// <summary>
     /// Contrato
@@ -354,8 +354,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
     {
       var result = new List<ContractsCumulated>();
 
-      // Grouped on the contract's key, not on InnerContractKey, so every item must already have a
-      // contract attached or the key selector throws.
+      // Grouped on the contract's company and key; an item without a contract groups on a null
+      // company and its stored key.
       foreach (var group in items.GroupBy(e => new {e.Company, Year = e.Year, ContractKey = e.ContractKey, EarningNature = e.EarningNature, Deduction = e.Deduction}))
       {
         ContractsCumulated c1 = null;

@@ -55,7 +55,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
     [Category("Geral")]
     [Browsable(false)]
     [JsonProperty("company")]
-    public string Company => this.Contract.Company;
+    public string Company => this.Contract?.Company;
 
     /// <summary>
     /// Contrato

@@ -14,8 +14,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
     public class DimensionSetData : INotifyPropertyChanged, ISelectable
     {
         /// <summary>
-        /// Parent contract; ContractKey reads through it, so it must be set before the key is read
-        /// or serialized.
+        /// Parent contract; ContractKey reads through it, and falls back to the stored key while
+        /// it is not set.
         /// </summary>
         Contract _contract;
         PropertyChangedEventHandler _contractChanged;

@@ -237,7 +237,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         {
             // The company is always taken from the contract, so it cannot differ from the
             // contract's company.
-            get { return Contract.Company; }
+            get { return Contract?.Company; }
         }
 
         private bool _imported = false;

@@ -91,14 +91,14 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 		#region Propriedades
 
 		/// <summary>
-		/// Throws when no contract is set; a record loaded with only InnerContractKey has no
+		/// Null when no contract is set; a record loaded with only InnerContractKey has no
 		/// company.
 		/// </summary>
 		[System.ComponentModel.DisplayName("Empresa")]
 		[System.ComponentModel.Category("Geral")]
 		[System.ComponentModel.Browsable(false)]
 		[JsonProperty("company")]
-		public string Company => Contract.Company;
+		public string Company => Contract?.Company;
 
 		/// <summary>
 		/// Contrato
