@@ -53,7 +53,7 @@ namespace Ixriren.HumanResources.GotoPayroll
                     break;
 
                 case "st":
-                    Environment = Stagging();
+                    Environment = Staging();
 
                     break;
 
@@ -98,7 +98,7 @@ namespace Ixriren.HumanResources.GotoPayroll
                 ,ClientSecret = "<client-secret>"
             };
 
-        private static AppConfiguration Stagging()
+        private static AppConfiguration Staging()
             => new AppConfiguration
             {
                 Group = "rosepeople-st"

@@ -17,10 +17,10 @@ namespace Ixriren.HumanResources.GotoPayroll
         /// </summary>
         private static void WriteLine(object value, System.ConsoleColor foregroundColor = System.ConsoleColor.DarkGray, string category = "DEBUG")
         {
-            var backgroundColor = Console.ForegroundColor;
+            var previousColor = Console.ForegroundColor;
             Console.ForegroundColor = foregroundColor;
             Trace.WriteLine(value, string.Format("{0}  {1}", DateTime.Now.ToString("HH:mm:ss"), category));
-            Console.ForegroundColor = backgroundColor;
+            Console.ForegroundColor = previousColor;
         }
 
         public static void WriteWarning(string value)

@@ -28,7 +28,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
 
         public static async Task<StringBuilder> ValidateCore<T>(Context _context, string itemDescription, T item) where T : AbsenceResource
         {
-            int amf = 100;
+            int fullPercentage = 100;
             StringBuilder builder = new StringBuilder();
             AbsenceTypeResource absenceTypeResource;
             try
@@ -89,8 +89,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                         builder.AppendLine($"{itemDescription}: A data de início deve ser igual à data de fim para ausências em horas."); 
                     }
 
-                    // The percentage may be unset, 0 or amf.
-                    if(item.Percentage.GetValueOrDefault() != 0 && item.Percentage != amf)
+                    // The percentage may be unset, 0 or fullPercentage.
+                    if(item.Percentage.GetValueOrDefault() != 0 && item.Percentage != fullPercentage)
                     {
                         builder.AppendLine($"{itemDescription}: A percentagem é inválida para ausências em horas."); 
                     }
@@ -126,7 +126,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                         builder.AppendLine($"{itemDescription}: A data de início deve ser igual à data de fim para ausências em meios dias."); 
                     }
 
-                    if (item.Percentage.GetValueOrDefault() != 0 && item.Percentage != amf)
+                    if (item.Percentage.GetValueOrDefault() != 0 && item.Percentage != fullPercentage)
                     {
                         builder.AppendLine($"{itemDescription}: A percentagem é inválida para ausências em meios dias."); 
                     }
@@ -134,8 +134,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                     break;
             }
 
-            // A percentage above amf is rejected for every unit.
-            if (item.Percentage > amf)
+            // A percentage above fullPercentage is rejected for every unit.
+            if (item.Percentage > fullPercentage)
             {
                 builder.AppendLine($"{itemDescription}: A percentagem é inválida, deve ser corrigida antes de importar.");
             }
@@ -149,7 +149,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
         /// </summary>
         internal static void Fix<T>(BindingList<T> items) where T : AbsenceResource
         {
-            int amf = 100;
+            int fullPercentage = 100;
             foreach (T item in items)
             {
                 if (!item.Selected)
@@ -164,7 +164,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
 
                     case UnitEnumeration.Hours:
                         item.EndDate = item.StartDate;
-                        item.Percentage = amf;
+                        item.Percentage = fullPercentage;
                         continue;
 
                     case UnitEnumeration.Days:
@@ -185,7 +185,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                     case UnitEnumeration.HalfDays:
                         item.Duration = 0.5M;
                         item.EndDate = item.StartDate;
-                        item.Percentage = amf;
+                        item.Percentage = fullPercentage;
                         continue;
                 }
             }
@@ -217,10 +217,10 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                 }
 
                 // The first MoveNext always succeeds because GroupBy never yields an empty group.
-                var previous = values.GetEnumerator();
-                previous.MoveNext();
+                var enumerator = values.GetEnumerator();
+                enumerator.MoveNext();
 
-                var current = previous.Current;
+                var current = enumerator.Current;
                 if (current.Duration != null)
                 {
                     if (current.Unit == UnitEnumeration.HalfDays)
@@ -239,22 +239,22 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
 
                 newAbsences.Add(current);
 
-                while (previous.MoveNext() == true)
+                while (enumerator.MoveNext())
                 {
                     // Periods count as adjacent when the next one starts no later than the day
                     // after the current end. An end on the 5th merges with a start on the 6th.
                     // Merged records are dropped, and the first record is changed in place. A
                     // period without an end date merges with nothing.
-                    if (previous.Current.StartDate <= current.EndDate?.AddDays(1) && previous.Current.EndDate != null)
+                    if (enumerator.Current.StartDate <= current.EndDate?.AddDays(1) && enumerator.Current.EndDate != null)
                     {
                         // Max stops a contained period from shortening the current one.
-                        current.EndDate = Extensions.Max(previous.Current.EndDate.Value, current.EndDate.Value);
+                        current.EndDate = Extensions.Max(enumerator.Current.EndDate.Value, current.EndDate.Value);
                         // Inclusive days: the 1st to the 6th gives 6.
                         current.Duration = (decimal)((current.EndDate - current.StartDate).Value.Days + 1);
                         continue;
                     }
 
-                    current = previous.Current;
+                    current = enumerator.Current;
                     if (current.Duration != null)
                     {
                         current.Duration = (decimal)(current.Duration);

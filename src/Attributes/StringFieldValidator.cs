@@ -161,24 +161,24 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                 if (!(canRead && (property.PropertyType == typeof(string) && property.GetCustomAttributes(typeof(System.Xml.Serialization.XmlIgnoreAttribute), true).FirstOrDefault() == null)))
                     continue;
 
-                var dnA = property.GetCustomAttributes(typeof(DisplayNameAttribute), true).FirstOrDefault() as DisplayNameAttribute;
+                var displayNameAttribute = property.GetCustomAttributes(typeof(DisplayNameAttribute), true).FirstOrDefault() as DisplayNameAttribute;
 
                 var maxLengthAttribute = property.GetCustomAttributes(typeof(MaxLengthAttribute), true).FirstOrDefault() as MaxLengthAttribute;
                 if (maxLengthAttribute != null)
                 {
-                    propertiesToValidate.Add(new ValidationInfo(property, maxLengthAttribute, dnA));
+                    propertiesToValidate.Add(new ValidationInfo(property, maxLengthAttribute, displayNameAttribute));
                 }
 
                 var requiredAttribute = property.GetCustomAttributes(typeof(RequiredAttribute), true).FirstOrDefault() as RequiredAttribute;
                 if (requiredAttribute != null)
                 {
-                    propertiesToValidate.Add(new ValidationInfo(property, requiredAttribute, dnA));
+                    propertiesToValidate.Add(new ValidationInfo(property, requiredAttribute, displayNameAttribute));
                 }
 
                 var mappItemAttribute = property.GetCustomAttributes(typeof(MappItemAttribute), true).FirstOrDefault() as MappItemAttribute;
                 if (mappItemAttribute != null)
                 {
-                    propertiesToValidate.Add(new ValidationInfo(property, mappItemAttribute, dnA));
+                    propertiesToValidate.Add(new ValidationInfo(property, mappItemAttribute, displayNameAttribute));
                 }
             }
 

@@ -78,17 +78,17 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             // Carrega dados com progresso
             ProgressForm.Execute((p, a) =>
             {
-                // The step is 7.692, about 100/13. The twelve calls below use p1 values 0 to 11,
+                // Each step is 7.692%, about 100/13. The twelve calls below use step values 0 to 11,
                 // so the bar goes 0, 8, 15 … up to 11 × 7.692 = 84.6, which rounds to 85. The last
                 // call then jumps to 100. Adding or removing a block changes how those steps
                 // spread.
-                var p1 = 0; var pa = 7.692m;
+                var step = 0; var stepPercentage = 7.692m;
 
                 // Existing tabs are removed first, so coming back to this page rebuilds them
                 // instead of adding a second copy of each.
                 tabControl.TabPages.Clear();
                       
-                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(p1++ * pa), null));
+                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(step++ * stepPercentage), null));
 
                 if (_context.Parameters.ExportEmployees)
                 {
@@ -96,7 +96,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
                     AddTabPageFor("Formação Académica", _context.Data.EmployeeEducationsList);
                 }
 
-                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(p1++ * pa), null));
+                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(step++ * stepPercentage), null));
 
                 if (_context.Parameters.ExportContracts)
                 {
@@ -104,63 +104,63 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
                     AddTabPageFor("Horários", _context.Data.ContractScheduleList);
                 }
 
-                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(p1++ * pa), null));
+                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(step++ * stepPercentage), null));
 
                 if (_context.Parameters.ExportEarnings)
                 {
                     AddTabPageFor("Remunerações", _context.Data.ContractsEarningList);
                 }
 
-                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(p1++ * pa), null));
+                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(step++ * stepPercentage), null));
 
                 if (_context.Parameters.ExportDeductions)
                 {
                     AddTabPageFor("Deduções", _context.Data.ContractsDeductionList);
                 }
 
-                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(p1++ * pa), null));
+                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(step++ * stepPercentage), null));
 
                 if (_context.Parameters.ExportContractualPlan)
                 {
                     AddTabPageFor("Planos Contratuais", _context.Data.ContractsPlanList);
                 }
 
-                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(p1++ * pa), null));
+                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(step++ * stepPercentage), null));
 
                 if (_context.Parameters.ExportContractBenefitsAccounts)
                 {
                     AddTabPageFor("Contas Benefício", _context.Data.ContractsBenefitAccountList);
                 }
 
-                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(p1++ * pa), null));
+                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(step++ * stepPercentage), null));
 
                 if (_context.Parameters.ExportCumulated)
                 {
                     AddTabPageFor("Acumulados", _context.Data.ContractsCumulatedList);
                 }
 
-                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(p1++ * pa), null));
+                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(step++ * stepPercentage), null));
 
                 if (_context.Parameters.ExportBenefitAccountEntries)
                 {
                     AddTabPageFor("Movimentos de Contas de Benefício", _context.Data.BenefitAccountEntriesList);
                 }
 
-                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(p1++ * pa), null));
+                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(step++ * stepPercentage), null));
 
                 if (_context.Parameters.ExportAbsences)
                 {
                     AddTabPageFor("Ausências", _context.Data.AbsencesList);
                 }
 
-                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(p1++ * pa), null));
+                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(step++ * stepPercentage), null));
 
                 if (_context.Parameters.ExportVacations)
                 {
                     AddTabPageFor("Férias", _context.Data.VacationsList);
                 }
 
-                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(p1++ * pa), null));
+                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(step++ * stepPercentage), null));
 
                 if (_context.Parameters.ExportExtraEarnings)
                 {
@@ -169,23 +169,23 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
                 }
 
-                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(p1++ * pa), null));
+                p.Invoke(this, new ProgressChangedEventArgs(Convert.ToInt32(step++ * stepPercentage), null));
 
                 if (_context.Parameters.ExportVocationalTrainings)
                 {
-                    var a1 = AddTabPageFor("Formação Profissional", _context.Data.VocationalTrainingsList);
+                    var tabPage = AddTabPageFor("Formação Profissional", _context.Data.VocationalTrainingsList);
 
                     // Each coded column gets a drop-down of the mapping's values as strings. Where
                     // the null-conditional is used and a mapping has no DataSource, the list
                     // passed is null.
-                    a1.xtraGrid1.AddDropDown("TrainingSchedule", _context.MappData.TrainingSchedule.DataSource.Select(e => e.ToString()).ToList(), false);
-                    a1.xtraGrid1.AddDropDown("TrainingType", _context.MappData.TrainingType.DataSource?.Select(e => e.ToString()).ToList(), false);
-                    a1.xtraGrid1.AddDropDown("TrainingInitiative", _context.MappData.TrainingInitiative.DataSource?.Select(e => e.ToString()).ToList(), false);
-                    a1.xtraGrid1.AddDropDown("TrainingQualificationLevel", _context.MappData.TrainingQualificationLevel.DataSource?.Select(e => e.ToString()).ToList(), false);
-                    a1.xtraGrid1.AddDropDown("TrainingEntityType", _context.MappData.TrainingEntityType.DataSource?.Select(e => e.ToString()).ToList(), false);
-                    a1.xtraGrid1.AddDropDown("TrainingEntity", _context.MappData.TrainingEntity.DataSource?.Select(e => e.ToString()).ToList(), false);                    
-                    a1.xtraGrid1.AddDropDown("CertificationType", _context.MappData.CertificationType.DataSource?.Select(e => e.ToString()).ToList(), false);                    
-                    a1.xtraGrid1.AddDropDown("TrainingReferencePeriod", _context.MappData.TrainingReferencePeriod.DataSource?.Select(e => e.ToString()).ToList(), false);
+                    tabPage.xtraGrid1.AddDropDown("TrainingSchedule", _context.MappData.TrainingSchedule.DataSource.Select(e => e.ToString()).ToList(), false);
+                    tabPage.xtraGrid1.AddDropDown("TrainingType", _context.MappData.TrainingType.DataSource?.Select(e => e.ToString()).ToList(), false);
+                    tabPage.xtraGrid1.AddDropDown("TrainingInitiative", _context.MappData.TrainingInitiative.DataSource?.Select(e => e.ToString()).ToList(), false);
+                    tabPage.xtraGrid1.AddDropDown("TrainingQualificationLevel", _context.MappData.TrainingQualificationLevel.DataSource?.Select(e => e.ToString()).ToList(), false);
+                    tabPage.xtraGrid1.AddDropDown("TrainingEntityType", _context.MappData.TrainingEntityType.DataSource?.Select(e => e.ToString()).ToList(), false);
+                    tabPage.xtraGrid1.AddDropDown("TrainingEntity", _context.MappData.TrainingEntity.DataSource?.Select(e => e.ToString()).ToList(), false);                    
+                    tabPage.xtraGrid1.AddDropDown("CertificationType", _context.MappData.CertificationType.DataSource?.Select(e => e.ToString()).ToList(), false);                    
+                    tabPage.xtraGrid1.AddDropDown("TrainingReferencePeriod", _context.MappData.TrainingReferencePeriod.DataSource?.Select(e => e.ToString()).ToList(), false);
                 }
 
                 if (_context.Parameters.ExportDimensionSets)
@@ -199,19 +199,19 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
                         _context.Parameters.OtherMappings.PlanoFuncional != null ||
                         _context.Parameters.OtherMappings.Analitica != null)
                     {
-                        var a1 = AddTabPageFor("Dimensões", _context.Data.DimensionSets);
+                        var tabPage = AddTabPageFor("Dimensões", _context.Data.DimensionSets);
                         // Rows are grouped by contract, so a contract's dimension lines stay
                         // together.
-                        a1.xtraGrid1.GroupBy("ContractKey");
+                        tabPage.xtraGrid1.GroupBy("ContractKey");
                         // Each mapping controls a pair of columns, a code and a name. Both columns
                         // of a pair are given the same mapping value so they show or hide
                         // together.
-                        a1.xtraGrid1.ShowColumn("CodigoCentroCusto", _context.Parameters.OtherMappings.CentroCusto);
-                        a1.xtraGrid1.ShowColumn("CentroCusto", _context.Parameters.OtherMappings.CentroCusto);
-                        a1.xtraGrid1.ShowColumn("CodigoPlanoFuncional", _context.Parameters.OtherMappings.PlanoFuncional);
-                        a1.xtraGrid1.ShowColumn("PlanoFuncional", _context.Parameters.OtherMappings.PlanoFuncional);
-                        a1.xtraGrid1.ShowColumn("CodigoAnalitica", _context.Parameters.OtherMappings.Analitica);
-                        a1.xtraGrid1.ShowColumn("Analitica", _context.Parameters.OtherMappings.Analitica);
+                        tabPage.xtraGrid1.ShowColumn("CodigoCentroCusto", _context.Parameters.OtherMappings.CentroCusto);
+                        tabPage.xtraGrid1.ShowColumn("CentroCusto", _context.Parameters.OtherMappings.CentroCusto);
+                        tabPage.xtraGrid1.ShowColumn("CodigoPlanoFuncional", _context.Parameters.OtherMappings.PlanoFuncional);
+                        tabPage.xtraGrid1.ShowColumn("PlanoFuncional", _context.Parameters.OtherMappings.PlanoFuncional);
+                        tabPage.xtraGrid1.ShowColumn("CodigoAnalitica", _context.Parameters.OtherMappings.Analitica);
+                        tabPage.xtraGrid1.ShowColumn("Analitica", _context.Parameters.OtherMappings.Analitica);
                     }
                 }
 
@@ -226,19 +226,19 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
         /// Builds one tab whose grid is bound straight to the given list. Edits and Selected flags
         /// made in the grid therefore land on the same objects that validation and import read.
         /// </summary>
-        private PriTabPage AddTabPageFor(string Name, IList data)
+        private PriTabPage AddTabPageFor(string caption, IList data)
         {
-            var a1 = new PriTabPage(Name);
-            a1.xtraGrid1.DataSource = data;
-            a1.xtraGrid1.SetScrollView();
-            a1.xtraGrid1.Visible = true;
+            var tabPage = new PriTabPage(caption);
+            tabPage.xtraGrid1.DataSource = data;
+            tabPage.xtraGrid1.SetScrollView();
+            tabPage.xtraGrid1.Visible = true;
             // The page keeps its list in Tag, and its Name equals its caption. ValidateFieldLength
             // finds tabs by these exact captions with ContainsKey, so a caption changed here must
             // be changed there too.
-            a1.Tag = data;
-            a1.Name = Name;
-            tabControl.TabPages.Add(a1);
-            return a1;
+            tabPage.Tag = data;
+            tabPage.Name = caption;
+            tabControl.TabPages.Add(tabPage);
+            return tabPage;
         }
 
         #endregion

@@ -272,7 +272,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
       foreach (var group in groupedContractPlan)
       {
-        DateTime? contractEmdedDate = null;
+        DateTime? contractEndDate = null;
 
         foreach (var contractPlan in group.OrderBy(c => c.Ordem))
         {
@@ -285,15 +285,15 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             // six months later. AddMonths clamps to the last day of a shorter month before the day
             // is subtracted.
             contractPlan.EstimatedEndDate = contractPlan.StartDate.AddMonths(contractPlan.Duration.Value).AddDays(-1);
-            contractEmdedDate = contractPlan.EstimatedEndDate;
+            contractEndDate = contractPlan.EstimatedEndDate;
           }
 
           // A scheduled line with no known end before it keeps its own StartDate.
-          if (contractEmdedDate != null && contractPlan.ContractLineState == ContractLineStateEnumeration.Agendado)
+          if (contractEndDate != null && contractPlan.ContractLineState == ContractLineStateEnumeration.Agendado)
           {
             // The next line starts on the day after the previous end, so lines neither overlap nor
             // leave a gap.
-            contractPlan.StartDate = contractEmdedDate.Value.AddDays(1);
+            contractPlan.StartDate = contractEndDate.Value.AddDays(1);
 
             if (contractPlan.Duration != null && contractPlan.Duration > 0)
             {
@@ -302,7 +302,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
           }
           // The chain always takes this line's end, even when it is null. A line without an end
           // therefore stops any shifting of the scheduled lines that follow it.
-          contractEmdedDate = contractPlan.EstimatedEndDate;
+          contractEndDate = contractPlan.EstimatedEndDate;
         }
       }
     }
@@ -445,16 +445,16 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
           p(this, new ProgressChangedEventArgs(0, $"Horários do Contrato"));
           index = 0;
-          foreach (var contractShedule in this._context.Data.ContractScheduleList)
+          foreach (var contractSchedule in this._context.Data.ContractScheduleList)
           {
-            contractShedule.Schedule = this._context.MappData.Schedules.FirstOrDefault(e => string.Equals(contractShedule.InnerSchedule, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? contractShedule.Schedule;
+            contractSchedule.Schedule = this._context.MappData.Schedules.FirstOrDefault(e => string.Equals(contractSchedule.InnerSchedule, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? contractSchedule.Schedule;
             // A schedule that is still blank after mapping takes the base schedule from the
             // payroll setup, when that setup is present.
-            if (string.IsNullOrWhiteSpace(contractShedule.Schedule))
+            if (string.IsNullOrWhiteSpace(contractSchedule.Schedule))
             {
               if (this._context.Parameters?.PayrollCoreSetup != null)
               {
-                contractShedule.Schedule = this._context.Parameters?.PayrollCoreSetup?.BaseSchedule;
+                contractSchedule.Schedule = this._context.Parameters?.PayrollCoreSetup?.BaseSchedule;
               }
             }
             p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractScheduleList.Count * index), $"Horários do Contrato"));
@@ -725,12 +725,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
           // earlier default.
           var worklocationSede = this._context.Engine.GetWorkLocationSede(this._context).FirstOrDefault();
 
-          var oldestResult  = await this._context.Connector.GetAsync<ODataResponse<WorkLocationResource>>(
+          var workLocations = await this._context.Connector.GetAsync<ODataResponse<WorkLocationResource>>(
             AppConfiguration.Environment.ProductBaseAddress.Trim('/'),
             ODataResponse<WorkLocationResource>.OdataUrl($"api/{this._context.Subscription.SubscriptionKey}/payrollCore/workLocations",
                       "$select=WorkLocationKey, Name, IsHeadQuarter", ""));
 
-          var worklocationCloudDefault = oldestResult?.Items.FirstOrDefault(e => e.IsHeadQuarter);
+          var worklocationCloudDefault = workLocations?.Items.FirstOrDefault(e => e.IsHeadQuarter);
 
           if (!string.IsNullOrWhiteSpace(worklocationSede?.From))
           {
@@ -1161,10 +1161,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             this._context.MappData.ResetMappings();
             await this._context.MappData.LoadMappingsAsync(this._context, p, a);
 
-            var enm = this.tabControl.TabPages.GetEnumerator();
-            while (enm.MoveNext())
+            foreach (TabPage tabPage in this.tabControl.TabPages)
             {
-              var tabPage = enm.Current as TabPage;
               var items = tabPage.Tag as MappItems;
 
               (tabPage as PriTabPage).xtraGrid1.UpdateDataSource("To", items?.DataSource?.Select(i => i.ToString()).ToList());

@@ -48,7 +48,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 			this.listView1 = new System.Windows.Forms.ListView();
 			this.label4 = new System.Windows.Forms.Label();
 			this.nudMes = new System.Windows.Forms.NumericUpDown();
-			this.nudANo = new System.Windows.Forms.NumericUpDown();
+			this.nudAno = new System.Windows.Forms.NumericUpDown();
 			this.errorProvider = new System.Windows.Forms.ErrorProvider(this.components);
 			this.txtPrefixoColaborador = new System.Windows.Forms.TextBox();
 			this.chkActivateContracts = new System.Windows.Forms.CheckBox();
@@ -69,7 +69,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 			this.btnSelectMappingsFile = new System.Windows.Forms.Button();
 			this.propertyGrid1 = new System.Windows.Forms.PropertyGrid();
 			((System.ComponentModel.ISupportInitialize)(this.nudMes)).BeginInit();
-			((System.ComponentModel.ISupportInitialize)(this.nudANo)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.nudAno)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.errorProvider)).BeginInit();
 			this.panel4.SuspendLayout();
 			this.panelMappings.SuspendLayout();
@@ -160,28 +160,28 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             0});
 			this.nudMes.ValueChanged += new System.EventHandler(this.nudMes_ValueChanged);
 			// 
-			// nudANo
+			// nudAno
 			// 
-			this.nudANo.Location = new System.Drawing.Point(56, 179);
-			this.nudANo.Maximum = new decimal(new int[] {
+			this.nudAno.Location = new System.Drawing.Point(56, 179);
+			this.nudAno.Maximum = new decimal(new int[] {
             2030,
             0,
             0,
             0});
-			this.nudANo.Minimum = new decimal(new int[] {
+			this.nudAno.Minimum = new decimal(new int[] {
             2019,
             0,
             0,
             0});
-			this.nudANo.Name = "nudANo";
-			this.nudANo.Size = new System.Drawing.Size(48, 21);
-			this.nudANo.TabIndex = 3;
-			this.nudANo.Value = new decimal(new int[] {
+			this.nudAno.Name = "nudAno";
+			this.nudAno.Size = new System.Drawing.Size(48, 21);
+			this.nudAno.TabIndex = 3;
+			this.nudAno.Value = new decimal(new int[] {
             2020,
             0,
             0,
             0});
-			this.nudANo.ValueChanged += new System.EventHandler(this.nudANo_ValueChanged);
+			this.nudAno.ValueChanged += new System.EventHandler(this.nudAno_ValueChanged);
 			// 
 			// errorProvider
 			// 
@@ -242,7 +242,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 			this.panel4.Controls.Add(this.lblProduct);
 			this.panel4.Controls.Add(this.cmbCompanies);
 			this.panel4.Controls.Add(this.label3);
-			this.panel4.Controls.Add(this.nudANo);
+			this.panel4.Controls.Add(this.nudAno);
 			this.panel4.Controls.Add(this.nudMes);
 			this.panel4.Controls.Add(this.chkActivateContracts);
 			this.panel4.Controls.Add(this.label2);
@@ -398,7 +398,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 			this.Padding = new System.Windows.Forms.Padding(8);
 			this.Size = new System.Drawing.Size(1280, 719);
 			((System.ComponentModel.ISupportInitialize)(this.nudMes)).EndInit();
-			((System.ComponentModel.ISupportInitialize)(this.nudANo)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.nudAno)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.errorProvider)).EndInit();
 			this.panel4.ResumeLayout(false);
 			this.panel4.PerformLayout();
@@ -410,7 +410,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
 		#endregion
 		private System.Windows.Forms.NumericUpDown nudMes;
-		private System.Windows.Forms.NumericUpDown nudANo;
+		private System.Windows.Forms.NumericUpDown nudAno;
 		private System.Windows.Forms.ListView listView1;
 		private System.Windows.Forms.Label label4;
 		private System.Windows.Forms.ErrorProvider errorProvider;

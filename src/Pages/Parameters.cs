@@ -36,7 +36,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             if (_context.Parameters.UseDataFile)
             {                
                 cmbCompanies.Enabled = false;
-                nudANo.Enabled = false;
+                nudAno.Enabled = false;
                 nudMes.Enabled = false;
                 txtPrefixoColaborador.Enabled = false;
                 startTrainingPicker.Enabled = false;
@@ -46,7 +46,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             else
             {
                 cmbCompanies.Enabled = true;
-                nudANo.Enabled = true;
+                nudAno.Enabled = true;
                 nudMes.Enabled = true;
                 txtPrefixoColaborador.Enabled = true;
                 startTrainingPicker.Enabled = true;
@@ -54,7 +54,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
                 btnSelectMappingsFile.Enabled = true;
             }
 
-            nudANo.Value = _context.Parameters.Year;
+            nudAno.Value = _context.Parameters.Year;
             nudMes.Value = _context.Parameters.Month;
             txtPrefixoColaborador.Text = _context.Parameters.PrefixoFunc;
             startTrainingPicker.Value = _context.Parameters.TrainingStartPeriod;
@@ -132,7 +132,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
         /// </summary>
         private bool ValidatePeopleConfigurations()
         {
-            var strinfBuilder = new StringBuilder();
+            var stringBuilder = new StringBuilder();
 
             ProgressForm.ExecuteAsync(async (p, a) =>
             {
@@ -141,12 +141,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
                     var resourcePayrollStatus = await _context.Connector.GetAsync<PayrollStatusResource>($"payrollCore/payrollStatuses/{_context.Parameters.TargetRoseCompany.Codigo}", _context.Subscription, a.Token).ConfigureAwait(false);
                     if (resourcePayrollStatus?.IsActive == false)
                     {
-                        strinfBuilder.AppendLine("O módulo de slários não está ativo.").AppendLine();
+                        stringBuilder.AppendLine("O módulo de slários não está ativo.").AppendLine();
                     }
                 }
                 catch (Exception ex)
                 {
-                    strinfBuilder.AppendLine(ex.Message).AppendLine();
+                    stringBuilder.AppendLine(ex.Message).AppendLine();
                 }
 
                 // Validação do 'Setup' do payroll core
@@ -156,22 +156,22 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
                     // null, which is reported as all three items missing.
                     if (string.IsNullOrWhiteSpace(_context.Parameters.PayrollCoreSetup?.BaseNonWorkingDays))
                     {
-                        strinfBuilder.AppendLine("Falta configurar Os Dias Não Trabalháveis Base.");
+                        stringBuilder.AppendLine("Falta configurar Os Dias Não Trabalháveis Base.");
                     }
 
                     if (string.IsNullOrWhiteSpace(_context.Parameters.PayrollCoreSetup?.WorkRuleSet))
                     {
-                        strinfBuilder.AppendLine("Falta configurar o IRCT.");
+                        stringBuilder.AppendLine("Falta configurar o IRCT.");
                     }
 
                     if (string.IsNullOrWhiteSpace(_context.Parameters.PayrollCoreSetup?.BaseSchedule))
                     {
-                        strinfBuilder.AppendLine("Falta configurar o Horário Base.");
+                        stringBuilder.AppendLine("Falta configurar o Horário Base.");
                     }
                 }
                 catch (Exception ex)
                 {
-                    strinfBuilder.AppendLine(ex.Message);
+                    stringBuilder.AppendLine(ex.Message);
                 }
 
                 // Validação do 'Setup' dos parâmetros do payroll PT
@@ -179,36 +179,36 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
                 {
                     // If this request fails, both missing-entity warnings are added along with the
                     // error message, because the configuration could not be read.
-                    var r = await _context.Connector.GetAsync<ConfigurationModuleResource>($"payrollPT/configurationModules/{_context.Parameters.TargetRoseCompany.Codigo}", _context.Subscription, a.Token).ConfigureAwait(false);
-                    if (string.IsNullOrWhiteSpace(r?.ATParty))
+                    var configurationModule = await _context.Connector.GetAsync<ConfigurationModuleResource>($"payrollPT/configurationModules/{_context.Parameters.TargetRoseCompany.Codigo}", _context.Subscription, a.Token).ConfigureAwait(false);
+                    if (string.IsNullOrWhiteSpace(configurationModule?.ATParty))
                     {
-                        strinfBuilder.AppendLine("Falta configurar a Entidade que identifica a AT.");
+                        stringBuilder.AppendLine("Falta configurar a Entidade que identifica a AT.");
                     }
 
-                    if (string.IsNullOrWhiteSpace(r?.SegSocParty))
+                    if (string.IsNullOrWhiteSpace(configurationModule?.SegSocParty))
                     {
-                        strinfBuilder.AppendLine("Falta configurar a Entidade que identifica a Segurança Social.");
+                        stringBuilder.AppendLine("Falta configurar a Entidade que identifica a Segurança Social.");
                     }
                 }
                 catch (Exception ex)
                 {
-                    strinfBuilder.AppendLine(ex.Message);
-                    strinfBuilder.AppendLine("Falta configurar a Entidade que identifica a AT.");
-                    strinfBuilder.AppendLine("Falta configurar a Entidade que identifica a Segurança Social.");
+                    stringBuilder.AppendLine(ex.Message);
+                    stringBuilder.AppendLine("Falta configurar a Entidade que identifica a AT.");
+                    stringBuilder.AppendLine("Falta configurar a Entidade que identifica a Segurança Social.");
                 }
 
                 // The tax IDs are compared only when the desktop company has one.
                 if (!string.IsNullOrWhiteSpace(_context.Parameters.SourceCompany.CompanyTaxID) && _context.Parameters.SourceCompany.CompanyTaxID != _context.Parameters.TargetRoseCompany.CompanyTaxID)
                 {
-                    strinfBuilder.AppendLine($"O NIF da empresa Desktop ({_context.Parameters.SourceCompany.CompanyTaxID}) é diferente da empresa Cloud ({_context.Parameters.TargetRoseCompany.CompanyTaxID}).").AppendLine();
+                    stringBuilder.AppendLine($"O NIF da empresa Desktop ({_context.Parameters.SourceCompany.CompanyTaxID}) é diferente da empresa Cloud ({_context.Parameters.TargetRoseCompany.CompanyTaxID}).").AppendLine();
                 }
 
                 // At most one contract is asked for, so Count is only used to tell whether
                 // contracts already exist.
-                var r2 = await _context.Connector.GetAsync<ODataResponse<Contract>>(ODataResponse<Contract>.OdataUrl("payrollCore/contracts", "$select=ContractKey",$"Company eq '{_context.Parameters.TargetRoseCompany.Codigo}'", "$top=1"), _context.Subscription);
-                if (r2.Count > 0)
+                var contracts = await _context.Connector.GetAsync<ODataResponse<Contract>>(ODataResponse<Contract>.OdataUrl("payrollCore/contracts", "$select=ContractKey",$"Company eq '{_context.Parameters.TargetRoseCompany.Codigo}'", "$top=1"), _context.Subscription);
+                if (contracts.Count > 0)
                 {
-                    strinfBuilder.AppendLine($"A subscrição '{_context.Subscription}' já tem {r2.Count} contratos criados na empresa '{_context.Parameters.TargetRoseCompany}'").AppendLine();
+                    stringBuilder.AppendLine($"A subscrição '{_context.Subscription}' já tem {contracts.Count} contratos criados na empresa '{_context.Parameters.TargetRoseCompany}'").AppendLine();
                 }
 
 
@@ -216,7 +216,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
             // Reads the builder after ExecuteAsync. This relies on that call having finished the
             // work before returning.
-            return strinfBuilder.Length <= 0 || FormMostraNotas.MostraNotas(this, MessageBoxIcon.Warning, "Informações Cloud", strinfBuilder.ToString()) == DialogResult.OK;
+            return stringBuilder.Length <= 0 || FormMostraNotas.MostraNotas(this, MessageBoxIcon.Warning, "Informações Cloud", stringBuilder.ToString()) == DialogResult.OK;
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             _context.Parameters.TargetRoseCompany = cmbPeopleCompanies.SelectedItem as Company;
             _context.Parameters.SourceCompany = cmbCompanies.SelectedItem as Company;
 
-            _context.Parameters.Year = (int)nudANo.Value;
+            _context.Parameters.Year = (int)nudAno.Value;
             _context.Parameters.Month = (int)nudMes.Value;
 
             _context.Parameters.ExportEmployees = listView1.Items[0].Checked;
@@ -321,17 +321,17 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             }
         }
 
-        private void nudANo_ValueChanged(object sender, EventArgs e)
+        private void nudAno_ValueChanged(object sender, EventArgs e)
         {
             // The training start date may not be later than the first day of the chosen start
             // period. For example, year 2020 and month 3 give a maximum of 1 March 2020.
-            startTrainingPicker.MaxDate = new DateTime((int)nudANo.Value, (int)nudMes.Value, 1);
+            startTrainingPicker.MaxDate = new DateTime((int)nudAno.Value, (int)nudMes.Value, 1);
         }
 
         private void nudMes_ValueChanged(object sender, EventArgs e)
         {
             // Same limit as for the year: the first day of the chosen year and month.
-            startTrainingPicker.MaxDate = new DateTime((int)nudANo.Value, (int)nudMes.Value, 1);
+            startTrainingPicker.MaxDate = new DateTime((int)nudAno.Value, (int)nudMes.Value, 1);
 
             // Switching the month to January also clears the cumulated entry already checked and
             // writes that back to the parameters at once, since the ItemCheck rule only blocks new

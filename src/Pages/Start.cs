@@ -10,8 +10,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
     public class Start : PageBase
     {
         private System.ComponentModel.IContainer components;
-        private WebBrowser richTextBox1;
-        private Panel pictureBox2;
+        private WebBrowser startPageBrowser;
+        private Panel sidePanel;
         private Panel panel1;
         private Panel panel3;
 
@@ -19,8 +19,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
         {
             this.InitializeComponent();
             // The start page HTML comes from the StartPage resource.
-            this.richTextBox1.DocumentText = Resources.StartPage;
-            this.richTextBox1.Navigating += RichTextBox1_Navigating;
+            this.startPageBrowser.DocumentText = Resources.StartPage;
+            this.startPageBrowser.Navigating += StartPageBrowser_Navigating;
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
         /// DocumentText is cancelled and its URL is handed to Process.Start. Links therefore open
         /// outside the wizard, and the start page stays on screen.
         /// </summary>
-        private void RichTextBox1_Navigating(object sender, WebBrowserNavigatingEventArgs e)
+        private void StartPageBrowser_Navigating(object sender, WebBrowserNavigatingEventArgs e)
         {
             if (e.Url.AbsoluteUri == "about:blank") return;
             e.Cancel = true;
@@ -49,16 +49,16 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
         private void InitializeComponent()
         {
             this.panel1 = new System.Windows.Forms.Panel();
-            this.richTextBox1 = new System.Windows.Forms.WebBrowser();
-            this.pictureBox2 = new System.Windows.Forms.Panel();
+            this.startPageBrowser = new System.Windows.Forms.WebBrowser();
+            this.sidePanel = new System.Windows.Forms.Panel();
             this.panel3 = new System.Windows.Forms.Panel();
             this.panel1.SuspendLayout();
-            this.pictureBox2.SuspendLayout();
+            this.sidePanel.SuspendLayout();
             this.SuspendLayout();
             // 
             // panel1
             // 
-            this.panel1.Controls.Add(this.richTextBox1);
+            this.panel1.Controls.Add(this.startPageBrowser);
             this.panel1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panel1.Location = new System.Drawing.Point(260, 0);
             this.panel1.Name = "panel1";
@@ -66,29 +66,29 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             this.panel1.Size = new System.Drawing.Size(610, 736);
             this.panel1.TabIndex = 22;
             // 
-            // richTextBox1
+            // startPageBrowser
             // 
-            this.richTextBox1.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            this.startPageBrowser.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.richTextBox1.Location = new System.Drawing.Point(11, 8);
-            this.richTextBox1.Name = "richTextBox1";
-            this.richTextBox1.Size = new System.Drawing.Size(591, 720);
-            this.richTextBox1.TabIndex = 16;
+            this.startPageBrowser.Location = new System.Drawing.Point(11, 8);
+            this.startPageBrowser.Name = "startPageBrowser";
+            this.startPageBrowser.Size = new System.Drawing.Size(591, 720);
+            this.startPageBrowser.TabIndex = 16;
             // 
-            // pictureBox2
+            // sidePanel
             // 
-            this.pictureBox2.BackColor = System.Drawing.Color.FromArgb(0, 54, 202);
-            this.pictureBox2.BackgroundImage = Resources.banner_lateral_top;
-            this.pictureBox2.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
-            this.pictureBox2.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.pictureBox2.Controls.Add(this.panel3);
-            this.pictureBox2.Dock = System.Windows.Forms.DockStyle.Left;
-            this.pictureBox2.Location = new System.Drawing.Point(0, 0);
-            this.pictureBox2.Margin = new System.Windows.Forms.Padding(0);
-            this.pictureBox2.Name = "pictureBox2";
-            this.pictureBox2.Size = new System.Drawing.Size(260, 736);
-            this.pictureBox2.TabIndex = 20;
+            this.sidePanel.BackColor = System.Drawing.Color.FromArgb(0, 54, 202);
+            this.sidePanel.BackgroundImage = Resources.banner_lateral_top;
+            this.sidePanel.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
+            this.sidePanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.sidePanel.Controls.Add(this.panel3);
+            this.sidePanel.Dock = System.Windows.Forms.DockStyle.Left;
+            this.sidePanel.Location = new System.Drawing.Point(0, 0);
+            this.sidePanel.Margin = new System.Windows.Forms.Padding(0);
+            this.sidePanel.Name = "sidePanel";
+            this.sidePanel.Size = new System.Drawing.Size(260, 736);
+            this.sidePanel.TabIndex = 20;
             // 
             // panel3
             // 
@@ -106,11 +106,11 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.panel1);
-            this.Controls.Add(this.pictureBox2);
+            this.Controls.Add(this.sidePanel);
             this.Name = "Start";
             this.Size = new System.Drawing.Size(870, 736);
             this.panel1.ResumeLayout(false);
-            this.pictureBox2.ResumeLayout(false);
+            this.sidePanel.ResumeLayout(false);
             this.ResumeLayout(false);
 
         }
