@@ -52,7 +52,7 @@ namespace Ixriren.HumanResources.GotoPayroll
                     }
                 });
 
-            return (Task.WhenAll(partitions));
+            return Task.WhenAll(partitions);
         }
 
         /// <summary>
@@ -184,15 +184,15 @@ namespace Ixriren.HumanResources.GotoPayroll
             double fator = Math.Pow(10, NCasas);
             double inverso = Math.Pow(10, -NCasas);
 
-            double Int = Valor * fator + 0.5;
-            Valor = Math.Floor(Int) * inverso;
+            double scaled = Valor * fator + 0.5;
+            Valor = Math.Floor(scaled) * inverso;
 
-            double Int2 = Math.Floor(Int);
+            double whole = Math.Floor(scaled);
 
             // A fraction within 0.001 of the next whole number counts as reaching it, which
             // absorbs floating point error in Valor * fator.
-            if (Int - Int2 > 0.999)
-                Valor = (Math.Floor(Int) + 1) * inverso;
+            if (scaled - whole > 0.999)
+                Valor = (whole + 1) * inverso;
 
             // Passing through decimal trims binary noise such as 2.3500000000000001.
             return (double)(decimal)(Sinal * Valor);
@@ -236,13 +236,10 @@ namespace Ixriren.HumanResources.GotoPayroll
 
             // Only DateTime values count; any other type, null included, returns the duration
             // unchanged.
-            if (inicio is DateTime && fim is DateTime)
+            if (inicio is DateTime inicioData && fim is DateTime fimData)
             {
-                var inicio2 = Convert.ToDateTime(inicio);
-                var fim2 = Convert.ToDateTime(fim);
-
-                if (inicio2 <= Fev282021
-                    && fim2 >= Fev282021)
+                if (inicioData <= Fev282021
+                    && fimData >= Fev282021)
                 {
                     var valor = 0;
 

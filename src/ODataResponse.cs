@@ -40,7 +40,7 @@ namespace Ixriren.HumanResources.GotoPayroll
                 throw new System.ArgumentNullException(nameof(selectFields));
             }
 
-            var otherFields2 = "";
+            var otherQuery = "";
 
             if (!string.IsNullOrWhiteSpace(filterFields))
             {
@@ -49,10 +49,10 @@ namespace Ixriren.HumanResources.GotoPayroll
 
             if (otherFields.Length != 0)
             {
-                otherFields2 = string.Format("&{0}", string.Join("&", otherFields));
+                otherQuery = string.Format("&{0}", string.Join("&", otherFields));
             }
 
-            return string.Format("{0}/odata?{1}{2}{3}&$inlinecount=allpages", service.Trim('/'), selectFields, filterFields, otherFields2);
+            return string.Format("{0}/odata?{1}{2}{3}&$inlinecount=allpages", service.Trim('/'), selectFields, filterFields, otherQuery);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Ixriren.HumanResources.GotoPayroll
                 throw new System.ArgumentNullException(nameof(service));
             }
 
-            var otherFields2 = "";
+            var otherQuery = "";
 
             if (!string.IsNullOrWhiteSpace(filterFields))
             {
@@ -74,10 +74,10 @@ namespace Ixriren.HumanResources.GotoPayroll
 
             if (otherFields.Length != 0)
             {
-                otherFields2 = string.Format("&{0}", string.Join("&", otherFields));
+                otherQuery = string.Format("&{0}", string.Join("&", otherFields));
             }
 
-            return string.Format("{0}/odata?$metadata{1}{2}&$inlinecount=allpages", service.Trim('/'), filterFields, otherFields2);
+            return string.Format("{0}/odata?$metadata{1}{2}&$inlinecount=allpages", service.Trim('/'), filterFields, otherQuery);
         }
     }
 }

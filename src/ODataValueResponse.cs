@@ -27,7 +27,7 @@ namespace Ixriren.HumanResources.GotoPayroll
             // field list. The address ends with $count=true instead of $inlinecount.
             selectFields = string.Format("$select={0}", selectFields);
 
-            var otherFields2 = "";
+            var otherQuery = "";
 
             if (!string.IsNullOrWhiteSpace(filterFields))
             {
@@ -36,10 +36,10 @@ namespace Ixriren.HumanResources.GotoPayroll
 
             if (otherFields.Length != 0)
             {
-                otherFields2 = string.Format("&{0}", string.Join("&", otherFields));
+                otherQuery = string.Format("&{0}", string.Join("&", otherFields));
             }
 
-            return string.Format("{0}/odata?{1}{2}{3}&$count=true", service.Trim('/'), selectFields, filterFields, otherFields2);
+            return string.Format("{0}/odata?{1}{2}{3}&$count=true", service.Trim('/'), selectFields, filterFields, otherQuery);
         }
     }
 }

@@ -1,6 +1,7 @@
 namespace Ixriren.HumanResources.GotoPayroll
 {
     using System.Diagnostics.CodeAnalysis;
+    using System.Linq;
     using System.Windows.Forms;
 
     /// <summary>
@@ -27,7 +28,7 @@ namespace Ixriren.HumanResources.GotoPayroll
         /// </summary>
         private void xtraGrid1_SelectionChanged(object sender, System.EventArgs e)
         {
-            propertyGrid1.SelectedObjects = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(xtraGrid1.GetSelection(), o => o != null));
+            propertyGrid1.SelectedObjects = xtraGrid1.GetSelection().Where(o => o != null).ToArray();
         }
 
         protected override void Dispose(bool disposing)

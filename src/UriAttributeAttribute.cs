@@ -38,10 +38,7 @@ namespace Ixriren.HumanResources.GotoPayroll
             var str = value as string;
             if (str != null)
             {
-                Uri uriResult;
-                var result = Uri.TryCreate(str, UriKind.Absolute, out uriResult);
-
-                return result;
+                return Uri.TryCreate(str, UriKind.Absolute, out _);
             }
 
             return false;

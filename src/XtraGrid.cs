@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -14,10 +13,6 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
-using System.Reflection;
-using Newtonsoft.Json;
-using System.Net.Http.Headers;
-using System.Net.Http;
 using Ixriren.HumanResources.GotoPayroll.Entities;
 using Ixriren.HumanResources.GotoPayroll.Entities.Payroll;
 
@@ -65,7 +60,6 @@ namespace Ixriren.HumanResources.GotoPayroll
             gridView1.OptionsBehavior.AutoPopulateColumns = true;
             gridView1.OptionsBehavior.AllowAddRows = DevExpress.Utils.DefaultBoolean.False;
             gridView1.OptionsBehavior.AllowDeleteRows = DevExpress.Utils.DefaultBoolean.True;
-            gridView1.OptionsSelection.MultiSelect = false;
             gridView1.OptionsView.ShowGroupPanel = false;
             gridView1.OptionsSelection.MultiSelect = true;
             gridControl1.ContextMenuStrip = contextMenuStrip1;
@@ -434,7 +428,7 @@ namespace Ixriren.HumanResources.GotoPayroll
                     // picked description into its key.
                     drop.CloseUp += new CloseUpEventHandler(this.RepositoryItemLookUpEdit1_CloseUp);
                 gridControl1.RepositoryItems.Add(drop);
-                gridView1.Columns.ColumnByFieldName(propName).ColumnEdit = drop;
+                column.ColumnEdit = drop;
             }
         }
 

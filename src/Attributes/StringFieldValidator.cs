@@ -50,7 +50,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
             }
 
             // ownerWindow must be a PageBase, otherwise this cast throws.
-            var _context = ((PageBase)(object)ownerWindow)._context;
+            var _context = ((PageBase)ownerWindow)._context;
 
             var result = FormMostraNotas.ExecuteAsync(ownerWindow, async (p, a) =>
             {
@@ -70,7 +70,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                         string notes = await ValidateCore<T>(x, propertiesToValidate, itemTypeName, _context);
 
                         // Progress is the percentage of items done: the 3rd of 12 gives 25.
-                        p.Invoke(x, new ProgressChangedEventArgs((int)((decimal)Interlocked.Increment(ref currentProgress) * 100 / (decimal)items.Count), notes));
+                        p.Invoke(x, new ProgressChangedEventArgs((int)((decimal)Interlocked.Increment(ref currentProgress) * 100 / items.Count), notes));
                     });
                 }
                 else
@@ -79,7 +79,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                     {
                         string notes = await ValidateCore<T>(item, propertiesToValidate, itemTypeName, _context);
 
-                        p.Invoke(item, new ProgressChangedEventArgs((int)((decimal)(++currentProgress) * 100 / (decimal)items.Count), notes));
+                        p.Invoke(item, new ProgressChangedEventArgs((int)((decimal)(++currentProgress) * 100 / items.Count), notes));
                     }
                 }
             }, $"A validar {itemTypeName}...", _context.Parameters.GetLogFile("Validations"));
@@ -105,7 +105,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                 validations.Append(await AbsenceValidator.ValidateCore(_context, itemDescription, item as AbsenceResource));
             }
 
-            if (typeof(T) == typeof(DimensionSetData) || typeof(T) == typeof(DimensionSetData))
+            if (typeof(T) == typeof(DimensionSetData))
             {
                 var itemDescription = GetItemDescription(item.GetType(), itemTypeName, item);
                 validations.Append(await DimensionValidator.ValidateCore(_context, itemDescription, item));
@@ -157,8 +157,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
 
             foreach (var property in properties)
             {
-                bool canRead = property.CanRead;
-                if (!(canRead && (property.PropertyType == typeof(string) && property.GetCustomAttributes(typeof(System.Xml.Serialization.XmlIgnoreAttribute), true).FirstOrDefault() == null)))
+                if (!(property.CanRead && (property.PropertyType == typeof(string) && property.GetCustomAttributes(typeof(System.Xml.Serialization.XmlIgnoreAttribute), true).FirstOrDefault() == null)))
                     continue;
 
                 var displayNameAttribute = property.GetCustomAttributes(typeof(DisplayNameAttribute), true).FirstOrDefault() as DisplayNameAttribute;

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Ixriren.HumanResources.GotoPayroll.Engines;
-using Ixriren.HumanResources.GotoPayroll.Entities;
 using Ixriren.HumanResources.GotoPayroll.Properties;
 
 namespace Ixriren.HumanResources.GotoPayroll.Entities
@@ -152,12 +151,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
                 // Reading BaseService is not side-effect free: it writes the base endpoint into
                 // every item's Key.
                 var serviceUri = targetMapper.BaseService;
-                // A null source gives null here, so the final append step is skipped through the
-                // null-conditional call.
-                var storedItems = sourceMapper != null ? sourceMapper.ToList() : null ?? new List<MappItem>();
+                // A null source gives an empty list, so nothing is appended at the end.
+                var storedItems = sourceMapper?.ToList() ?? new List<MappItem>();
 
                 foreach (MappItem mapItem in targetMapper)
                 {
+                    // Setting To again resolves it against the loaded catalogue.
                     mapItem.To = mapItem.To;
                     // When several defaults share a From, only the first one is used.
                     var defaultItem = defaultMapper?.FirstOrDefault(mi => mi.From == mapItem.From);
@@ -169,7 +168,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
                         mapItem.To = (mapItem.To == null) ? mapItem.DefaultValue : mapItem.To;
                     }
 
-                    var storedItem = storedItems?.FirstOrDefault(mi => mi.From == mapItem.From);
+                    var storedItem = storedItems.FirstOrDefault(mi => mi.From == mapItem.From);
                     if (storedItem != null)
                     {
                         // A stored item with null To keeps the current value; matched stored items
@@ -180,7 +179,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
                     }
                 }
 
-                storedItems?.ForEach(mi =>
+                storedItems.ForEach(mi =>
                 {
                     // Appended items are flagged so ResetMappings can remove them again.
                     mi.StoredItem = markStoredItems;
@@ -215,7 +214,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
         internal bool IsValid()
         {
             bool isValid = true;
-            foreach (System.Reflection.PropertyInfo property in GetType().GetProperties().Where(p => p.PropertyType == typeof(MappItems)))
+            foreach (PropertyInfo property in GetType().GetProperties().Where(p => p.PropertyType == typeof(MappItems)))
             {
                 var targetMapper = property.GetValue(this) as MappItems;
                 if (targetMapper == null)
@@ -234,7 +233,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
         {
             int index = 0;
             List<MappItems> items = new List<MappItems>();
-            foreach (System.Reflection.PropertyInfo property in GetType().GetProperties().Where(p => p.PropertyType == typeof(MappItems)))
+            foreach (PropertyInfo property in GetType().GetProperties().Where(p => p.PropertyType == typeof(MappItems)))
             {
                 var targetMapper = property.GetValue(this) as MappItems;
                 if (targetMapper == null)
@@ -253,7 +252,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
             var count = items.Select(p => p.Count()).Sum();
             Stopwatch timer = new Stopwatch();
             timer.Start();
-            if (Ixriren.HumanResources.GotoPayroll.AppConfiguration.Environment.Parallel)
+            if (AppConfiguration.Environment.Parallel)
             {
                 // In parallel mode index is incremented from several continuations, so atomically.
                 await items.ForEachAsync(100, async (target) =>
@@ -281,8 +280,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
                 }
             }
             timer.Stop();
-            var consumed = timer.Elapsed;
-            ConsoleHelper.WriteInformation($"ValidateMappings-Elapsed: {consumed.ToString(@"m\:ss\.fff")}");
+            ConsoleHelper.WriteInformation($"ValidateMappings-Elapsed: {timer.Elapsed.ToString(@"m\:ss\.fff")}");
         }
 
 
@@ -292,7 +290,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
             var propertiesInfo = GetType().GetProperties().Where(p => p.PropertyType == typeof(MappItems));
             Stopwatch timer = new Stopwatch();
             timer.Start();
-            if (Ixriren.HumanResources.GotoPayroll.AppConfiguration.Environment.Parallel)
+            if (AppConfiguration.Environment.Parallel)
             {
                 // index is raised before the null check, so skipped properties still advance the
                 // progress percentage.
@@ -311,7 +309,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
             }
             else
             {
-                foreach (System.Reflection.PropertyInfo property in propertiesInfo)
+                foreach (PropertyInfo property in propertiesInfo)
                 {
                     index++;
                     var target = property.GetValue(this) as MappItems;
@@ -324,8 +322,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
                 }
             }
             timer.Stop();
-            var consumed = timer.Elapsed;
-            ConsoleHelper.WriteInformation($"LoadMappings-Elapsed: {consumed.ToString(@"m\:ss\.fff")}");
+            ConsoleHelper.WriteInformation($"LoadMappings-Elapsed: {timer.Elapsed.ToString(@"m\:ss\.fff")}");
         }
     }
 
@@ -350,13 +347,13 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
             this.Description = description ?? throw new ArgumentNullException("description");
         }
 
-        public System.String Service { get; }
+        public string Service { get; }
 
-        public System.String Description { get; }
+        public string Description { get; }
 
-        public System.String KeyAttribute { get; }
+        public string KeyAttribute { get; }
 
-        public String BaseService
+        public string BaseService
         {
             get
             {
@@ -366,7 +363,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
             }
         }
 
-        public System.Boolean CanEditItems
+        public bool CanEditItems
         {
             get
             {
@@ -382,7 +379,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
             }
         }
 
-        public System.Boolean IsToValidate { get; set; }
+        public bool IsToValidate { get; set; }
 
         public IList<EntityMappingBase> DataSource
         {
@@ -401,7 +398,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
             set { lock (Mapp.Items) Mapp.Items[BaseService] = value; }
         }
 
-        public System.Boolean DataLoader { get; set; }
+        public bool DataLoader { get; set; }
 
         public void ResetMappings()
         {
@@ -423,7 +420,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
             this.ResetBindings();
         }
 
-        internal async Task ValidateMappingsAsync(Engines.Context _context, Action<String> callback, CancellationTokenSource cancellationToken)
+        internal async Task ValidateMappingsAsync(Engines.Context _context, Action<string> callback, CancellationTokenSource cancellationToken)
         {
             if (this.IsToValidate)
             {
@@ -452,7 +449,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
             {
                 await mapItem.ValidateMappingAsync(_context, mapItem.GetEndpoint(Service, _context), content =>
                 {
-                    if (Ixriren.HumanResources.GotoPayroll.AppConfiguration.Environment.Parallel)
+                    if (AppConfiguration.Environment.Parallel)
                     {
                         if (!string.IsNullOrWhiteSpace(content))
                             callback.Invoke($"{Description} ::{content}");
@@ -464,7 +461,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
                         // instead.
                         if (!string.IsNullOrWhiteSpace(content) && !titleReported)
                         {
-                            callback.Invoke($"{Description}");
+                            callback.Invoke(Description);
                             titleReported = true;
                         }
                         callback.Invoke(content);
@@ -519,7 +516,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
         /// "peopleCore/professionalCategories/{key}/{country}" becomes
         /// "peopleCore/professionalCategories" once placeholders are removed and slashes trimmed.
         /// </summary>
-        public String GetBaseEndpoint()
+        public string GetBaseEndpoint()
         {
             if (string.IsNullOrWhiteSpace(this.Service))
             {

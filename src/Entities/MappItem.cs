@@ -180,7 +180,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities
 
     public string GetEndpoint(string service, Context _context)
     {
-      if (this == null || string.IsNullOrWhiteSpace(service))
+      if (string.IsNullOrWhiteSpace(service))
       {
         return string.Empty;
       }

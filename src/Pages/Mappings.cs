@@ -119,7 +119,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
       {
         if (this._context.Parameters.ExportEmployees)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Colaboradores"));
+          p(this, new ProgressChangedEventArgs(0, "Colaboradores"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.EmployeesList = this._context.Engine.GetEmployees(this._context, p, a);
@@ -132,7 +132,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             this._context.EmployeesDictionary.Add(employee.EmployeeKey, employee);
           }
 
-          p(this, new ProgressChangedEventArgs(0, $"Formação Académica"));
+          p(this, new ProgressChangedEventArgs(0, "Formação Académica"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.EmployeeEducationsList = this._context.Engine.GetEmployeeEducations(this._context, p, a);
@@ -140,7 +140,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportContracts)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Contratos"));
+          p(this, new ProgressChangedEventArgs(0, "Contratos"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.ContractsList = this._context.Engine.GetContracts(this._context, p, a);
@@ -153,7 +153,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             this._context.ContractsDictionary.Add(contract.EmployeeKey, contract);
           }
 
-          p(this, new ProgressChangedEventArgs(0, $"Horários do contrato"));
+          p(this, new ProgressChangedEventArgs(0, "Horários do contrato"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.ContractScheduleList = this._context.Engine.GetContractSchedules(this._context, p, a);
@@ -161,7 +161,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportEarnings)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Remunerações"));
+          p(this, new ProgressChangedEventArgs(0, "Remunerações"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.ContractsEarningList = this._context.Engine.GetContractsEarnings(this._context, p, a);
@@ -169,7 +169,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportDeductions)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Deduções"));
+          p(this, new ProgressChangedEventArgs(0, "Deduções"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.ContractsDeductionList = this._context.Engine.GetContractsDeductions(this._context, p, a);
@@ -177,7 +177,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportCumulated)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Acumulados"));
+          p(this, new ProgressChangedEventArgs(0, "Acumulados"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.ContractsCumulatedList = this._context.Engine.GetContractsCumulated(this._context, p, a);
@@ -185,7 +185,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportContractualPlan)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Planos contratuais"));
+          p(this, new ProgressChangedEventArgs(0, "Planos contratuais"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.ContractsPlanList = this._context.Engine.GetContractsPlan(this._context, p, a);
@@ -199,7 +199,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
         {
           // This caption repeats the one used for contracts, although this step loads benefit
           // accounts.
-          p(this, new ProgressChangedEventArgs(0, $"Contratos"));
+          p(this, new ProgressChangedEventArgs(0, "Contratos"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.ContractsBenefitAccountList = this._context.Engine.GetContractsBenefitAccount(this._context, p, a);
@@ -207,7 +207,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportBenefitAccountEntries)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Movimentos das contas de Benefício"));
+          p(this, new ProgressChangedEventArgs(0, "Movimentos das contas de Benefício"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.BenefitAccountEntriesList = this._context.Engine.GetBenefitAccountEntries(this._context, p, a);
@@ -215,7 +215,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportAbsences)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Ausências"));
+          p(this, new ProgressChangedEventArgs(0, "Ausências"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.AbsencesList = this._context.Engine.GetAbsences(this._context, p, a);
@@ -223,7 +223,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportVacations)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Férias"));
+          p(this, new ProgressChangedEventArgs(0, "Férias"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.VacationsList = this._context.Engine.GetVacations(this._context, p, a);
@@ -231,12 +231,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportExtraEarnings)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Remunerações Extra"));
+          p(this, new ProgressChangedEventArgs(0, "Remunerações Extra"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.ExtraEarningsList = this._context.Engine.GetExtraEarnings(this._context, p, a);
 
-          p(this, new ProgressChangedEventArgs(0, $"Horas Extra"));
+          p(this, new ProgressChangedEventArgs(0, "Horas Extra"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.ExtraHoursList = this._context.Engine.GetExtraHours(this._context, p, a);
@@ -244,7 +244,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportVocationalTrainings)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Formação Profissional"));
+          p(this, new ProgressChangedEventArgs(0, "Formação Profissional"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.VocationalTrainingsList = this._context.Engine.GetVocationalTrainings(this._context, p, a);
@@ -252,7 +252,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportDimensionSets)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Dimensões"));
+          p(this, new ProgressChangedEventArgs(0, "Dimensões"));
           if (a.Cancel) { throw new System.OperationCanceledException(); }
 
           this._context.Data.DimensionSets = this._context.Engine.GetDimensionSets(this._context, p, a);
@@ -394,7 +394,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportEmployees)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Colaboradores"));
+          p(this, new ProgressChangedEventArgs(0, "Colaboradores"));
           index = 0;
           foreach (var employee in this._context.Data.EmployeesList)
           {
@@ -402,17 +402,17 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             // Progress is the percentage already done. With 4 items, index 3 gives 100/4*3 = 75,
             // so 100 is never reported inside the loop. An empty list never enters the loop, so
             // the division by zero is never evaluated.
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.EmployeesList.Count * index), $"Colaboradores"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.EmployeesList.Count * index), "Colaboradores"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
 
-          p(this, new ProgressChangedEventArgs(0, $"Formação Académica"));
+          p(this, new ProgressChangedEventArgs(0, "Formação Académica"));
           index = 0;
           foreach (var employeeEducation in this._context.Data.EmployeeEducationsList)
           {
             employeeEducation.Education = this._context.MappData.Educations.FirstOrDefault(e => string.Equals(employeeEducation.InnerEducation, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? employeeEducation.Education;
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.EmployeeEducationsList.Count * index), $"Formação Académica"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.EmployeeEducationsList.Count * index), "Formação Académica"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
@@ -420,7 +420,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportContracts)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Contratos"));
+          p(this, new ProgressChangedEventArgs(0, "Contratos"));
           index = 0;
           foreach (var contract in this._context.Data.ContractsList)
           {
@@ -438,12 +438,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             // becomes null when that parameter is not set.
             contract.Company = this._context.Parameters.TargetRoseCompany?.Codigo;
             contract.Department = this._context.MappData.Departments.FirstOrDefault(e => string.Equals(contract.InnerDepartement, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? contract.Department;
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractsList.Count * index), $"Contratos"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractsList.Count * index), "Contratos"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
 
-          p(this, new ProgressChangedEventArgs(0, $"Horários do Contrato"));
+          p(this, new ProgressChangedEventArgs(0, "Horários do Contrato"));
           index = 0;
           foreach (var contractSchedule in this._context.Data.ContractScheduleList)
           {
@@ -457,7 +457,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
                 contractSchedule.Schedule = this._context.Parameters?.PayrollCoreSetup?.BaseSchedule;
               }
             }
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractScheduleList.Count * index), $"Horários do Contrato"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractScheduleList.Count * index), "Horários do Contrato"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
@@ -465,12 +465,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportEarnings)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Remunerações"));
+          p(this, new ProgressChangedEventArgs(0, "Remunerações"));
           index = 0;
           foreach (var earning in this._context.Data.ContractsEarningList)
           {
             earning.Earning = this._context.MappData.Earnings.FirstOrDefault(e => string.Equals(earning.InnerEarning, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? earning.Earning;
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractsEarningList.Count * index), $"Remunerações"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractsEarningList.Count * index), "Remunerações"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
@@ -478,12 +478,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportDeductions)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Deduções"));
+          p(this, new ProgressChangedEventArgs(0, "Deduções"));
           index = 0;
           foreach (var deduction in this._context.Data.ContractsDeductionList)
           {
             deduction.Deduction = this._context.MappData.Deductions.FirstOrDefault(e => string.Equals(deduction.InnerDeduction, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? deduction.Deduction;
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractsDeductionList.Count * index), $"Deduções"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractsDeductionList.Count * index), "Deduções"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
@@ -491,7 +491,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportContractualPlan)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Planos Contratuais"));
+          p(this, new ProgressChangedEventArgs(0, "Planos Contratuais"));
           index = 0;
           foreach (var contractPlan in this._context.Data.ContractsPlanList)
           {
@@ -502,7 +502,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
               contractPlan.ContractType = this._context.Parameters.OtherMappings.ContractType.GetKey();
             }
             contractPlan.ContractType = this._context.MappData.ContractType.FirstOrDefault(e => string.Equals(contractPlan.InnerContractType, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? contractPlan.ContractType;
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractsPlanList.Count * index), $"Planos Contratuais"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractsPlanList.Count * index), "Planos Contratuais"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
@@ -510,7 +510,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportContractBenefitsAccounts)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Contas de Beneficio"));
+          p(this, new ProgressChangedEventArgs(0, "Contas de Beneficio"));
           index = 0;
           foreach (var benefitAccount in this._context.Data.ContractsBenefitAccountList)
           {
@@ -529,7 +529,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
                 benefitAccount.BenefitAccountType = this._context.MappData.BenefitAccountsSubNatal.FirstOrDefault(e => string.Equals(benefitAccount.InnerBenefitAccountType, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? benefitAccount.BenefitAccountType;
                 break;
             }
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractsBenefitAccountList.Count * index), $"Contas de Beneficio"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractsBenefitAccountList.Count * index), "Contas de Beneficio"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
@@ -537,7 +537,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportBenefitAccountEntries)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Movimentos das Contas de Beneficio"));
+          p(this, new ProgressChangedEventArgs(0, "Movimentos das Contas de Beneficio"));
           index = 0;
           foreach (var benefitAccount in this._context.Data.BenefitAccountEntriesList)
           {
@@ -553,7 +553,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
                 benefitAccount.BenefitAccountType = this._context.MappData.BenefitAccountsSubNatal.FirstOrDefault(e => string.Equals(benefitAccount.InnerBenefitAccountType, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? benefitAccount.BenefitAccountType;
                 break;
             }
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.BenefitAccountEntriesList.Count * index), $"Movimentos das Contas de Beneficio"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.BenefitAccountEntriesList.Count * index), "Movimentos das Contas de Beneficio"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
@@ -561,13 +561,13 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportCumulated)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Acumulados"));
+          p(this, new ProgressChangedEventArgs(0, "Acumulados"));
           index = 0;
           foreach (var contractCumulated in this._context.Data.ContractsCumulatedList)
           {
             contractCumulated.Deduction = this._context.MappData.Deductions.FirstOrDefault(e => string.Equals(contractCumulated.InnerDeduction, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? contractCumulated.Deduction;
             contractCumulated.EarningNature = this._context.MappData.EarningNatures.FirstOrDefault(e => string.Equals(contractCumulated.InnerEarningNature, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? contractCumulated.EarningNature;
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractsCumulatedList.Count * index), $"Acumulados"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ContractsCumulatedList.Count * index), "Acumulados"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
@@ -575,12 +575,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportAbsences)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Ausências"));
+          p(this, new ProgressChangedEventArgs(0, "Ausências"));
           index = 0;
           foreach (var absence in this._context.Data.AbsencesList)
           {
             absence.AbsenceType = this._context.MappData.AbsenceTypes.FirstOrDefault(e => string.Equals(absence.InnerAbsenceType, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? absence.AbsenceType;
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.AbsencesList.Count * index), $"Ausências"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.AbsencesList.Count * index), "Ausências"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
@@ -588,7 +588,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportVacations)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Férias"));
+          p(this, new ProgressChangedEventArgs(0, "Férias"));
           // The cloud debit absence of the configured vacation account type, when it can be read,
           // replaces the absence type of every vacation and takes priority over the absence-type
           // mapping. If the request fails, the error is logged and the mapping is used instead.
@@ -612,7 +612,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
           foreach (var vacation in this._context.Data.VacationsList)
           {
             vacation.AbsenceType = debitAbsence ?? this._context.MappData.AbsenceTypes.FirstOrDefault(e => string.Equals(vacation.InnerAbsenceType, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? vacation.AbsenceType;
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.VacationsList.Count * index), $"Férias"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.VacationsList.Count * index), "Férias"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
@@ -620,17 +620,17 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportExtraEarnings)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Remunerações Extra"));
+          p(this, new ProgressChangedEventArgs(0, "Remunerações Extra"));
           index = 0;
           foreach (var extraEarning in this._context.Data.ExtraEarningsList)
           {
             extraEarning.Earning = this._context.MappData.Earnings.FirstOrDefault(e => string.Equals(extraEarning.InnerEarning, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? extraEarning.Earning;
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ExtraEarningsList.Count * index), $"Remunerações Extra"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ExtraEarningsList.Count * index), "Remunerações Extra"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
 
-          p(this, new ProgressChangedEventArgs(0, $"Horas Extra"));
+          p(this, new ProgressChangedEventArgs(0, "Horas Extra"));
           // A fresh cache for each apply pass, so earning setups from an earlier run are not
           // reused.
           this.EarningsCache = new Dictionary<string, EarningResource>();
@@ -645,7 +645,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             {
               await this.UpdateExtraHoursAsync(extraHour);
             }
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ExtraHoursList.Count * index), $"Horas Extra"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.ExtraHoursList.Count * index), "Horas Extra"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
@@ -653,12 +653,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportVocationalTrainings)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Formação Profissional"));
+          p(this, new ProgressChangedEventArgs(0, "Formação Profissional"));
           index = 0;
           foreach (var vocationalTraining in this._context.Data.VocationalTrainingsList)
           {
             vocationalTraining.TrainingArea = this._context.MappData.TrainingArea.FirstOrDefault(e => string.Equals(vocationalTraining.InnerTrainingArea, e.From, StringComparison.CurrentCultureIgnoreCase))?.To ?? vocationalTraining.TrainingArea;
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.VocationalTrainingsList.Count * index), $"Formação Profissional"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.VocationalTrainingsList.Count * index), "Formação Profissional"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
@@ -666,7 +666,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         if (this._context.Parameters.ExportDimensionSets)
         {
-          p(this, new ProgressChangedEventArgs(0, $"Dimensões"));
+          p(this, new ProgressChangedEventArgs(0, "Dimensões"));
           // Builds an OData filter that joins the configured dimensions with " or ". For example,
           // with a cost centre and an analytic dimension set, the result is "Dimension eq 'A' or
           // Dimension eq 'B'". With none set, the filter stays empty.
@@ -699,7 +699,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             dimension.CentroCusto = dimensionValues.Items.FirstOrDefault(e => e.Dimension == this._context.Parameters.OtherMappings.CentroCusto.GetKey() && e.DimensionValueKey == dimension.CodigoCentroCusto)?.Description;
             dimension.PlanoFuncional = dimensionValues.Items.FirstOrDefault(e => e.Dimension == this._context.Parameters.OtherMappings.PlanoFuncional.GetKey() && e.DimensionValueKey == dimension.CodigoPlanoFuncional)?.Description;
             dimension.Analitica = dimensionValues.Items.FirstOrDefault(e => e.Dimension == this._context.Parameters.OtherMappings.Analitica.GetKey() && e.DimensionValueKey == dimension.CodigoAnalitica)?.Description;
-            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.DimensionSets.Count * index), $"Dimensões"));
+            p(this, new ProgressChangedEventArgs(Convert.ToInt32(100d / this._context.Data.DimensionSets.Count * index), "Dimensões"));
             if (a.IsCancellationRequested) { throw new System.OperationCanceledException(); }
             index++;
           }
@@ -717,7 +717,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
     {
       ProgressForm.ExecuteAsync(async (p, a) =>
       {
-        p(this, new ProgressChangedEventArgs(0, $"Estabelecimentos"));
+        p(this, new ProgressChangedEventArgs(0, "Estabelecimentos"));
         if (!this._context.Parameters.UseDataFile)
         {
           // The source headquarters is paired with the cloud location flagged IsHeadQuarter. The
@@ -747,7 +747,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             }
           }
 
-          p(this, new ProgressChangedEventArgs(25, $"Calendários"));
+          p(this, new ProgressChangedEventArgs(25, "Calendários"));
           var calendarErpDefault = this._context.Engine.GetDefaultCalendar(this._context).FirstOrDefault();
 
           if (!string.IsNullOrWhiteSpace(calendarErpDefault?.From))
@@ -767,7 +767,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
         }
 
-        p(this, new ProgressChangedEventArgs(75, $"Contas de Benefício"));
+        p(this, new ProgressChangedEventArgs(75, "Contas de Benefício"));
         // The subsidy account defaults are cleared and re-added on every call, so showing the page
         // again does not duplicate them. The From values are the source subsidy processing codes.
         this._context.DefaultMappData.BenefitAccountsSubFerias.Clear();
@@ -832,7 +832,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
           To = "SNATAL_DUOD",
           TargetDescription = "Subsídio Natal com débito em Duodécimos"
         });
-        p(this, new ProgressChangedEventArgs(100, $"Contas de Benefício"));
+        p(this, new ProgressChangedEventArgs(100, "Contas de Benefício"));
       }, this, "A carregar mapeamentos iniciais.");
       // Earning defaults are cleared even when earnings are not exported, so defaults from an
       // earlier pass do not linger.
@@ -1149,7 +1149,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
     {
       // Yes resets every tab, No resets only the current tab, and Cancel (the default button is
       // No) does nothing.
-      var res = MessageBox.Show(this, $"Esta operação irá repor todos os valores para os códigos destino com os códigos origem do ERP.\n\nSim - Todos os separadores\n\nNão - Apenas o separador atual\n\nCancelar - Cancela a operação", $"Confirme a reposição dos mapeamentos.", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2);
+      var res = MessageBox.Show(this, $"Esta operação irá repor todos os valores para os códigos destino com os códigos origem do ERP.\n\nSim - Todos os separadores\n\nNão - Apenas o separador atual\n\nCancelar - Cancela a operação", "Confirme a reposição dos mapeamentos.", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2);
       switch (res)
       {
         case DialogResult.Yes:
@@ -1181,7 +1181,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
               selectedItems.ResetMappings();
               await selectedItems.LoadMappingsAsync(this._context, p, a);
               (this.tabControl.SelectedTab as PriTabPage).xtraGrid1.UpdateDataSource("To", selectedItems?.DataSource?.Select(i => i.ToString()).ToList());
-            }, this, $"A carregar mapeamentos...");
+            }, this, "A carregar mapeamentos...");
           }
           break;
         case DialogResult.Cancel:

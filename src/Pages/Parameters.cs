@@ -95,7 +95,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             // selections are restored afterwards.
             ProgressForm.ExecuteAsync(async (p, a) =>
             {                
-                List<Company> _companies = new List<Company>();
+                List<Company> _companies;
 
                 if(_context.Parameters.UseDataFile)
                 {
@@ -106,8 +106,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
                     _companies = new List<Company>(_context.Engine.GetCompanies(p, new CancelEventArgs()));
                 }
 
-                var c = await _context.GetCompaniesAsync();
-                PeopleCompanies = c;
+                PeopleCompanies = await _context.GetCompaniesAsync();
 
                 cmbCompanies.DataSource = _companies;
                 if (_context.Parameters.SourceCompany != null)
@@ -260,7 +259,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             {
                 if (!_context.Engine.IsVersionValid(_context.Parameters.SourceCompany.Codigo))
                 {
-                    throw new Exception($"A base de dados selecionada não se encontra na versão mínima esperada. Use o Administrador do ERP Ixriren Primavera para atualizar a Empresa, ou caso o problema persista atualize a sua versão do ERP.");
+                    throw new Exception("A base de dados selecionada não se encontra na versão mínima esperada. Use o Administrador do ERP Ixriren Primavera para atualizar a Empresa, ou caso o problema persista atualize a sua versão do ERP.");
                 }
 
                 _context.Parameters.CountryKey = _context.Engine.GetCountryKey();
@@ -268,7 +267,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
 
             if(!listView1.Items.OfType<ListViewItem>().Any(i => i.Checked))
             {
-                throw new Exception($"Deverá selecionar pelo menos uma entidade para exportar.");
+                throw new Exception("Deverá selecionar pelo menos uma entidade para exportar.");
             }
 
 
@@ -361,7 +360,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
         {
             // Typing '.' or Backspace in the read-only box clears the chosen mappings file and its
             // loaded data.
-            if (e.KeyChar == '.' || e.KeyChar == (char)8) // 8 -> Backspace
+            if (e.KeyChar == '.' || e.KeyChar == (char)Keys.Back)
             {
                 txtMappingsFile.Text = null;
                 _context.FileMappData = null;
