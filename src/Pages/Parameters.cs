@@ -95,20 +95,20 @@ namespace Ixriren.HumanResources.GotoPayroll.Pages
             // selections are restored afterwards.
             ProgressForm.ExecuteAsync(async (p, a) =>
             {                
-                List<Company> _companies;
+                List<Company> companies;
 
                 if(_context.Parameters.UseDataFile)
                 {
-                    _companies = new List<Company> { _context.Parameters.SourceCompany };
+                    companies = new List<Company> { _context.Parameters.SourceCompany };
                 } 
                 else
                 {
-                    _companies = new List<Company>(_context.Engine.GetCompanies(p, new CancelEventArgs()));
+                    companies = new List<Company>(_context.Engine.GetCompanies(p, new CancelEventArgs()));
                 }
 
                 PeopleCompanies = await _context.GetCompaniesAsync();
 
-                cmbCompanies.DataSource = _companies;
+                cmbCompanies.DataSource = companies;
                 if (_context.Parameters.SourceCompany != null)
                 {
                     cmbCompanies.SelectedItem = _context.Parameters.SourceCompany;
