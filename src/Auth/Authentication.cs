@@ -184,7 +184,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Auth
             return null;
         }
 
-        private async Task<TokenResponse?> RequestAccessTokenAsync(HttpClient client, DeviceAuthorizationResponse authResponse, CancellationToken cancelationsToken)
+        private async Task<TokenResponse?> RequestAccessTokenAsync(HttpClient client, DeviceAuthorizationResponse authResponse, CancellationToken cancellationToken)
         {
             Uri identityServerUri = new Uri(AppConfiguration.Environment.IdentityServerBaseAddress);
             Uri tokenEndpointUri = new Uri(identityServerUri, "/connect/token");
@@ -194,7 +194,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Auth
             // The server's interval is used, and each "slow_down" reply lengthens it by five
             // seconds, as the device flow asks.
             int pollingDelay = authResponse.Interval;
-            while (!cancelationsToken.IsCancellationRequested)
+            while (!cancellationToken.IsCancellationRequested)
             {
                 var requestMessage = new HttpRequestMessage(HttpMethod.Post, tokenEndpointUri)
                 {

@@ -63,11 +63,11 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         /// Throws instead of returning null, so a record pointing to an unknown employee stops the
         /// load. This requires EmployeesDictionary to be filled by LoadData first.
         /// </summary>
-        public Employee FindEmployee(string EmployeeKey)
+        public Employee FindEmployee(string employeeKey)
         {
-            if (!EmployeesDictionary.TryGetValue(EmployeeKey, out var employee))
+            if (!EmployeesDictionary.TryGetValue(employeeKey, out var employee))
             {
-                throw new Exception(string.Format("Não foi possivel encontrar o Colaborador {0}.", EmployeeKey));
+                throw new Exception(string.Format("Não foi possivel encontrar o Colaborador {0}.", employeeKey));
             }
             else
             {
@@ -79,11 +79,11 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         /// Accepts either an employee key or a contract key, because LoadData indexes each contract
         /// under both.
         /// </summary>
-        public Contract FindContract(string EmployeeKey)
+        public Contract FindContract(string employeeKey)
         {
-            if (!ContractsDictionary.TryGetValue(EmployeeKey, out var contract))
+            if (!ContractsDictionary.TryGetValue(employeeKey, out var contract))
             {
-                throw new Exception(string.Format("Não foi possivel encontrar o Contrato para o Colaborador {0}.", EmployeeKey));
+                throw new Exception(string.Format("Não foi possivel encontrar o Contrato para o Colaborador {0}.", employeeKey));
             }
             else
             {
@@ -141,7 +141,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         /// succeeded, together with a log line. A null message means nothing was done. Exceptions
         /// are caught and turned into a failed result, so the caller only needs to check the tuple.
         /// </summary>
-        internal async Task<(bool Success, string Message)> ImportDependencyAsync(string key, MappItems dependancy, CancellationToken cancellation, params (string key, object Value)[] attributes)
+        internal async Task<(bool Success, string Message)> ImportDependencyAsync(string key, MappItems dependency, CancellationToken cancellation, params (string key, object Value)[] attributes)
         {
             // An empty key means there is nothing to import, and this counts as success with no
             // message.
@@ -151,10 +151,10 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
             }
 
             // The lookup is by target code (To). Only the first mapping with that code is used.
-            var mappedItem = dependancy.FirstOrDefault(e => e.To == key);
+            var mappedItem = dependency.FirstOrDefault(e => e.To == key);
             if (mappedItem == null)
             {
-                return (false, string.Format("[{0}]\t {1} :: ERRO - Mapeamento em falta!", dependancy.Description, key));
+                return (false, string.Format("[{0}]\t {1} :: ERRO - Mapeamento em falta!", dependency.Description, key));
             }
 
             // Items already marked as imported are skipped without calling the server. The flag is
@@ -166,12 +166,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
 
             try
             {
-                if (string.IsNullOrWhiteSpace(dependancy.Service))
+                if (string.IsNullOrWhiteSpace(dependency.Service))
                 {
                     throw new Exception(string.Format("Falta definir o endpoint para {0}", key));
                 }
 
-                var endPoint = mappedItem.GetEndpoint(dependancy.Service, this);
+                var endPoint = mappedItem.GetEndpoint(dependency.Service, this);
                 var exists = await Connector.ExistsAsync(endPoint, Subscription, cancellation);
 
                 // An item that already exists in the target is flagged as imported so that later
@@ -179,10 +179,10 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 if (exists)
                 {
                     mappedItem.Imported = true;
-                    return (true, string.Format("[{0}]\t {1} :: Já existe.", dependancy.Description, key));
+                    return (true, string.Format("[{0}]\t {1} :: Já existe.", dependency.Description, key));
                 }
 
-                if (dependancy.DataLoader)
+                if (dependency.DataLoader)
                 {
                     try
                     {
@@ -190,12 +190,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                         // description and target code with no body. A 404 falls through to the
                         // generic POST below, and any other failure goes to the outer catch.
                         await Connector.PostAsync<Dictionary<string, object>>(
-                            string.Format("peopleCore/dataLoaders/importItem/{0}/{1}?company={2}", dependancy.Description, mappedItem.To, Parameters.TargetRoseCompany.Codigo),
+                            string.Format("peopleCore/dataLoaders/importItem/{0}/{1}?company={2}", dependency.Description, mappedItem.To, Parameters.TargetRoseCompany.Codigo),
                             Subscription,
                             null,
                             cancellation);
                         mappedItem.Imported = true;
-                        return (true, string.Format("[{0}]\t {1} :: Importado com sucesso.", dependancy.Description, key));
+                        return (true, string.Format("[{0}]\t {1} :: Importado com sucesso.", dependency.Description, key));
                     }
                     catch (RequestException e)
                     when (e.StatusCode == HttpStatusCode.NotFound)
@@ -203,14 +203,14 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                     }
                 }
 
-                if (string.IsNullOrWhiteSpace(dependancy.KeyAttribute))
+                if (string.IsNullOrWhiteSpace(dependency.KeyAttribute))
                 {
                     throw new Exception($"Falta definir o nme do atributo chave para {key}");
                 }
 
                 var parameters = new Dictionary<string, object>
                 {
-                    { dependancy.KeyAttribute, mappedItem.To },
+                    { dependency.KeyAttribute, mappedItem.To },
                     { "company", Parameters.TargetRoseCompany.Codigo },
                     { "country", Parameters.CountryKey },
                     { "name", mappedItem.Description },
@@ -233,18 +233,18 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 }
 
                 await Connector.PostAsync<Dictionary<string, object>>(
-                    dependancy.BaseService,
+                    dependency.BaseService,
                     Subscription,
                     parameters,
                     cancellation);
                 mappedItem.Imported = true;
 
-                return (true, string.Format("[{0}]\t {1} :: Importado com sucesso.", dependancy.Description, key));
+                return (true, string.Format("[{0}]\t {1} :: Importado com sucesso.", dependency.Description, key));
             }
             catch (Exception e)
             {
                 ConsoleHelper.WriteError(e.ToString());
-                return (false, string.Format("[{0}]\t {1} :: ERRO - {2}", dependancy.Description, key, e.Message));
+                return (false, string.Format("[{0}]\t {1} :: ERRO - {2}", dependency.Description, key, e.Message));
             }
         }
 

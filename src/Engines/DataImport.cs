@@ -27,7 +27,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
             this.progress = progress;
         }
 
-        private async Task LoadDependancies()
+        private async Task LoadDependencies()
         {
             var contractTypes = await _context.Connector.GetAsync<ODataResponse<ContractTypeResource>>(
                 ODataResponse<ContractTypeResource>.OdataUrl("payrollCore/contractTypes", "$select=ContractTypeKey, Name, TypeContract", ""),
@@ -110,7 +110,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
 
                 ConsoleHelper.WriteTrace("Import start...");
 
-                await LoadDependancies();
+                await LoadDependencies();
 
                 // Must come before any vacation is posted, since the vacations are sent while the
                 // minimum-balance check is off. If no vacation is selected the server is left as
@@ -240,8 +240,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 // "&endDate=2020-06-30". With no end date the parameter is left out.
                 var endDateString = endDate == null ? string.Empty : $"&endDate={(plan.EndDate ?? plan.EstimatedEndDate).Value.ToString("yyyy-MM-dd")}";
                 // An unknown contract type maps to 0, which leads to a normal renewal.
-                var _nextType = ContractTypes.FirstOrDefault(e => e.ContractTypeKey == nextStage.ContractType)?.TypeContract ?? 0;
-                if (_nextType == TypeContractEnumeration.Permanent)
+                var nextType = ContractTypes.FirstOrDefault(e => e.ContractTypeKey == nextStage.ContractType)?.TypeContract ?? 0;
+                if (nextType == TypeContractEnumeration.Permanent)
                 {
                     type = "contractMakePermanent";
                 }
@@ -286,20 +286,20 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         {
             if (!_context.Parameters.ExportVacations || !contract.Imported || !contract.IsActive) return;
 
-            var absences = _context.Data.VacationsList.Where(e => e.Selected && e.ContractKey == contract.ContractKey);
-            foreach (var absence in absences)
+            var vacations = _context.Data.VacationsList.Where(e => e.Selected && e.ContractKey == contract.ContractKey);
+            foreach (var vacation in vacations)
             {
-                if (!absence.Imported && absence.Selected)
+                if (!vacation.Imported && vacation.Selected)
                 {
                     try
                     {
-                        await _context.Connector.PostAsync<VacationResource>("payrollCore/absences", _context.Subscription, absence, cancellation);
-                        absence.Imported = true;
-                        WriteLine($"[Férias]\t {absence.ContractKey} :: Importado com sucesso.");
+                        await _context.Connector.PostAsync<VacationResource>("payrollCore/absences", _context.Subscription, vacation, cancellation);
+                        vacation.Imported = true;
+                        WriteLine($"[Férias]\t {vacation.ContractKey} :: Importado com sucesso.");
                     }
                     catch (Exception ex)
                     {
-                        WriteLine($"[Férias]\t {absence.ContractKey} :: ERRO - {ex.Message}");
+                        WriteLine($"[Férias]\t {vacation.ContractKey} :: ERRO - {ex.Message}");
                     }
                 }
             }
@@ -412,9 +412,9 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         {
             if (!_context.Parameters.ExportContracts || !contract.Imported || !contract.Selected) return;
 
-            var contractShcedules = _context.Data.ContractScheduleList.Where(e => e.ContractKey == contract.ContractKey && e.Selected && !e.Imported);
+            var contractSchedules = _context.Data.ContractScheduleList.Where(e => e.ContractKey == contract.ContractKey && e.Selected && !e.Imported);
 
-            if (contractShcedules.Any())
+            if (contractSchedules.Any())
             {
                 var existingContractSchedules = await _context.Connector.GetAsync<ODataResponse<ContractScheduleResource>>(
                   ODataResponse<ContractScheduleResource>.OdataUrl("payrollCore/contractSchedules", "$select=ContractScheduleKey", $"Contract eq '{contract.ContractKey}'"),
@@ -435,7 +435,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
 
             // Each schedule is posted on its own. A failure leaves that schedule pending and does
             // not stop the others.
-            foreach (var contractSchedule in contractShcedules)
+            foreach (var contractSchedule in contractSchedules)
             {
                 try
                 {
@@ -460,9 +460,9 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
 
             if (!_context.Parameters.ExportContracts || !contract.Imported || !contract.Selected) return;
 
-            var contractDimentsions = _context.Data.DimensionSets.Where(e => e.ContractKey == contract.ContractKey && e.Selected && !e.Imported);
+            var contractDimensions = _context.Data.DimensionSets.Where(e => e.ContractKey == contract.ContractKey && e.Selected && !e.Imported);
 
-            if (contractDimentsions.Any())
+            if (contractDimensions.Any())
             {
                 var existingContractDimensions = await _context.Connector.GetAsync<ODataResponse<ContractDimensionResource>>(
                   ODataResponse<ContractDimensionResource>.OdataUrl("payrollCore/contractDimensions", "$select=ContractDimensionKey", $"Contract eq '{contract.ContractKey}'"),
@@ -481,7 +481,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 }
             }
 
-            foreach (var dimension in contractDimentsions)
+            foreach (var dimension in contractDimensions)
             {
                 var contractDimension = new ContractDimensionResource
                 {
@@ -541,9 +541,9 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 }
             }
 
-            var ret = await _context.ImportDependencyAsync(employee.Position, _context.MappData.Positions, cancellation);
-            if (!string.IsNullOrWhiteSpace(ret.Message)) WriteLine(ret.Message);
-            if (!ret.Success)
+            var positionResult = await _context.ImportDependencyAsync(employee.Position, _context.MappData.Positions, cancellation);
+            if (!string.IsNullOrWhiteSpace(positionResult.Message)) WriteLine(positionResult.Message);
+            if (!positionResult.Success)
             {
                 WriteLine($"[Colaborador]\t {employee.EmployeeKey} :: Não foi importado.");
                 return false;
@@ -628,12 +628,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
 
                 if (cumulatedsApi == null)
                 {
-                    var v = new ContractCumulatedResource()
+                    var newCumulateds = new ContractCumulatedResource()
                     {
                         ContractKey = contract.ContractKey,
                         ContractCumulatedValues = cumulateds
                     };
-                    await _context.Connector.PostAsync<ContractCumulatedResource>("payroll/contractCumulateds/extension", _context.Subscription, v, cancellation);
+                    await _context.Connector.PostAsync<ContractCumulatedResource>("payroll/contractCumulateds/extension", _context.Subscription, newCumulateds, cancellation);
                     WriteLine($"[Acumulados do Contrato]\t {contract.ContractKey} :: Importado com sucesso.");
                     cumulateds.ForEach(e => e.Imported = true);
                 }
@@ -752,8 +752,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         {
             if (!_context.Parameters.ExportExtraEarnings || !contract.Imported || !contract.IsActive) return;
 
-            var expraEarnings = _context.Data.ExtraEarningsList.Where(e => e.Selected && e.ContractKey == contract.ContractKey);
-            foreach (var extraEarning in expraEarnings)
+            var extraEarnings = _context.Data.ExtraEarningsList.Where(e => e.Selected && e.ContractKey == contract.ContractKey);
+            foreach (var extraEarning in extraEarnings)
             {
                 if (!extraEarning.Imported && extraEarning.Selected)
                 {
@@ -777,20 +777,20 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
             // as extra earnings.
             if (!_context.Parameters.ExportExtraEarnings || !contract.Imported || !contract.IsActive) return;
 
-            var expraHours = _context.Data.ExtraHoursList.Where(e => e.Selected && e.ContractKey == contract.ContractKey);
-            foreach (var extraEarning in expraHours)
+            var extraHours = _context.Data.ExtraHoursList.Where(e => e.Selected && e.ContractKey == contract.ContractKey);
+            foreach (var extraHour in extraHours)
             {
-                if (!extraEarning.Imported && extraEarning.Selected)
+                if (!extraHour.Imported && extraHour.Selected)
                 {
                     try
                     {
-                        await _context.Connector.PostAsync<ExtraEarningResource>("payrollCore/extraEarnings", _context.Subscription, extraEarning, cancellation);
-                        extraEarning.Imported = true;
-                        WriteLine($"[Horas Extra]\t {extraEarning.ContractKey} :: Importado com sucesso.");
+                        await _context.Connector.PostAsync<ExtraEarningResource>("payrollCore/extraEarnings", _context.Subscription, extraHour, cancellation);
+                        extraHour.Imported = true;
+                        WriteLine($"[Horas Extra]\t {extraHour.ContractKey} :: Importado com sucesso.");
                     }
                     catch (Exception ex)
                     {
-                        WriteLine($"[Horas Extra]\t {extraEarning.ContractKey} :: ERRO - {ex.Message}");
+                        WriteLine($"[Horas Extra]\t {extraHour.ContractKey} :: ERRO - {ex.Message}");
                     }
                 }
             }
@@ -855,7 +855,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
             {
                 if (dimension.Percentage == 0) continue;
 
-                var dimensionSetAllocations = new DimensionSetAllocation
+                var dimensionSetAllocation = new DimensionSetAllocation
                 {
                     Percentage = dimension.Percentage
                 };
@@ -863,7 +863,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 if(!string.IsNullOrWhiteSpace(dimension.CodigoCentroCusto)
                     && !string.IsNullOrWhiteSpace(_context.Parameters.OtherMappings.CentroCusto))
                 {
-                    dimensionSetAllocations.Dimensions.Add(new DimensionSetSegment()
+                    dimensionSetAllocation.Dimensions.Add(new DimensionSetSegment()
                     {
                         DimensionKey = _context.Parameters.OtherMappings.CentroCusto.GetKey(),
                         KeyDescription = _context.Parameters.OtherMappings.CentroCusto.GetDescription(),
@@ -875,7 +875,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 if (!string.IsNullOrWhiteSpace(dimension.CodigoPlanoFuncional)
                     && !string.IsNullOrWhiteSpace(_context.Parameters.OtherMappings.PlanoFuncional))
                 {
-                    dimensionSetAllocations.Dimensions.Add(new DimensionSetSegment()
+                    dimensionSetAllocation.Dimensions.Add(new DimensionSetSegment()
                     {
                         DimensionKey = _context.Parameters.OtherMappings.PlanoFuncional.GetKey(),
                         KeyDescription = _context.Parameters.OtherMappings.PlanoFuncional.GetDescription(),
@@ -887,7 +887,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 if (!string.IsNullOrWhiteSpace(dimension.CodigoAnalitica)
                     && !string.IsNullOrWhiteSpace(_context.Parameters.OtherMappings.Analitica))
                 {
-                    dimensionSetAllocations.Dimensions.Add(new DimensionSetSegment()
+                    dimensionSetAllocation.Dimensions.Add(new DimensionSetSegment()
                     {
                         DimensionKey = _context.Parameters.OtherMappings.Analitica.GetKey(),
                         KeyDescription = _context.Parameters.OtherMappings.Analitica.GetDescription(),
@@ -896,7 +896,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                     });
                 }
 
-                contractDimensionAllocation.DimensionAllocations.Add(dimensionSetAllocations);
+                contractDimensionAllocation.DimensionAllocations.Add(dimensionSetAllocation);
             }
 
             if (contractDimensionAllocation.DimensionAllocations.Count() == 0)

@@ -32,7 +32,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         #endregion
 
         #region Methods
-        public abstract ErpUser ValidateLogin(string user, string pwd, bool WinAuth);
+        public abstract ErpUser ValidateLogin(string user, string pwd, bool winAuth);
 
         public abstract IEnumerable<Company> GetCompanies(ProgressChangedEventHandler progress, CancelEventArgs cancelArgs);
 
@@ -92,11 +92,11 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                     }
                 }
 
-                string v = SafeType<string>(value);
+                string text = SafeType<string>(value);
                 // Single quotes are doubled because the value is pasted inside a quoted SQL
                 // literal; O'Brien becomes O''Brien. A null value makes Replace remove the token,
                 // leaving an empty literal such as ''.
-                sb.Replace("$$" + prop.Name.ToUpper() + "$$", v?.Replace("'", "''"));
+                sb.Replace("$$" + prop.Name.ToUpper() + "$$", text?.Replace("'", "''"));
             }
 
             string finalQuery = sb.ToString();
@@ -241,9 +241,9 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         public virtual BindingList<ContractScheduleResource> GetContractSchedules(Context context, ProgressChangedEventHandler progressDispatcher, CancelEventArgs cancelObject)
         {
             var list = GetEntityData(ContractSchedulesMapper, context, Helper.QueryContractSchedules, progressDispatcher, cancelObject);
-            foreach (var contractgroup in list.GroupBy(e => e.ContractKey))
+            foreach (var contractGroup in list.GroupBy(e => e.ContractKey))
 			{
-                var first = contractgroup.OrderBy(e => e.StartDate).FirstOrDefault();
+                var first = contractGroup.OrderBy(e => e.StartDate).FirstOrDefault();
                 if (first != null)
 				{
                     // This throws if the row's EmployeeKey did not resolve to a contract, because
@@ -251,7 +251,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                     first.StartDate = first.Contract.HiringDate;
                 }
 
-                var last = contractgroup.OrderBy(e => e.StartDate).LastOrDefault();
+                var last = contractGroup.OrderBy(e => e.StartDate).LastOrDefault();
                 if (last != null)
 				{
                     last.EndDate = null;
@@ -540,7 +540,7 @@ ORDER BY Codigo");
         
         private DimensionSetData DimensionSetMapper(DataRow row, Context context)
         {
-            var dimensionset = new DimensionSetData
+            var dimensionSet = new DimensionSetData
             {
                 Contract = context.FindContract(SafeType<string>(row["EmployeeKey"])),
                 CodigoCentroCusto = !string.IsNullOrWhiteSpace(context.Parameters.OtherMappings.CentroCusto) ? SafeType<string>(row["CodigoCentroCusto"]) : null,
@@ -550,14 +550,14 @@ ORDER BY Codigo");
             };
             // This dereferences Contract, so a row whose EmployeeKey has no loaded contract throws
             // here.
-            dimensionset.PeriodStart = dimensionset.Contract.ProcessingStartPeriod;
+            dimensionSet.PeriodStart = dimensionSet.Contract.ProcessingStartPeriod;
 
             // A row with no dimension code at all returns null, and GetEntityData then leaves it
             // out of the list.
-            if (string.IsNullOrWhiteSpace(dimensionset.CodigoCentroCusto) && string.IsNullOrWhiteSpace(dimensionset.CodigoPlanoFuncional) && string.IsNullOrWhiteSpace(dimensionset.CodigoAnalitica))
+            if (string.IsNullOrWhiteSpace(dimensionSet.CodigoCentroCusto) && string.IsNullOrWhiteSpace(dimensionSet.CodigoPlanoFuncional) && string.IsNullOrWhiteSpace(dimensionSet.CodigoAnalitica))
                 return null;
             
-            return dimensionset;
+            return dimensionSet;
         }
 
 
@@ -593,10 +593,10 @@ FROM Descontos D  WITH (NOLOCK)
     LEFT JOIN SegSocial SS with (nolock) ON D.Desconto = P.CodSegSocial"
 );
             var contractsDeductions = GetEntityData((row, ctx) => SafeType<string>(row["Deduction"]), context, Helper.QueryContractsDeductions, default(ProgressChangedEventHandler), cancelObject);
-            var cummulated = GetEntityData((row, ctx) => SafeType<string>(row["Deduction"]), context, Helper.QueryContractsCumulated, default(ProgressChangedEventHandler), cancelObject);
+            var cumulated = GetEntityData((row, ctx) => SafeType<string>(row["Deduction"]), context, Helper.QueryContractsCumulated, default(ProgressChangedEventHandler), cancelObject);
             // Union also removes duplicates, and it is lazy. It is enumerated once for each map
             // item in the loop below, which re-scans both lists every time.
-            var union = contractsDeductions.Union(cummulated);
+            var union = contractsDeductions.Union(cumulated);
 
             // The items are copied before Clear because the same collection is refilled.
             var mapItems = context.MappData.Deductions.ToList();

@@ -131,7 +131,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         }
 
         ///<inheritdoc/>
-        public override ErpUser ValidateLogin(string user, string pwd, bool WinAuth)
+        public override ErpUser ValidateLogin(string user, string pwd, bool winAuth)
         {
             // Stored before the login attempt; replaced further down by the resolved user and
             // password when the login succeeds.
@@ -148,7 +148,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 Utilizador = user,
                 PwdUtilizador = pwd,
                 Instancia = Instance,
-                AutenticacaoWindows = WinAuth
+                AutenticacaoWindows = winAuth
             };
 
             try
@@ -162,7 +162,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                     throw new Exception("Plataforma não inicializada.");
                 ConsoleHelper.WriteInformation($"Tipo de Ambiente = {Plataforma.Contexto.TipoAmbiente}");
 
-                if (WinAuth)
+                if (winAuth)
                 {
                     // With Windows authentication the given user is the Windows account; it is
                     // mapped to its ERP login, whose stored password is decrypted before the
@@ -232,17 +232,17 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 {
                     if (hrCompanies.Any(i => i.Identificador == item.Identificador))
                     {
-                        string val = string.Empty;
+                        string categoryName = string.Empty;
                         // Descriptions are cached per category code, so each category is looked up
                         // once; a missing category leaves an empty description and is looked up
                         // again on the next company that uses it.
-                        if (!string.IsNullOrWhiteSpace(item.Categoria) && !categories.TryGetValue(item.Categoria, out val))
+                        if (!string.IsNullOrWhiteSpace(item.Categoria) && !categories.TryGetValue(item.Categoria, out categoryName))
                         {
                             AdmBE100.AdmBECategoriaEmpresa categoria = Plataforma.Administrador.NovoMotorAdm.CategoriasEmpresas.Edita(item.Categoria);
                             if (categoria != null)
                             {
-                                val = categoria.Descricao;
-                                categories.Add(item.Categoria, val);
+                                categoryName = categoria.Descricao;
+                                categories.Add(item.Categoria, categoryName);
                             }
                         }
 
@@ -250,7 +250,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                         {
                             Codigo = item.Identificador,
                             Descricao = item.IDNome,
-                            Categoria = val,
+                            Categoria = categoryName,
                             CompanyTaxID = item.IFNIF
                         };
                         companyList.Add(company);
@@ -315,10 +315,10 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         ///<inheritdoc/>
         public override bool IsVersionValid(string company)
         {
-            DataTable vers = GetData(company, "select Versao from Versao");
-            if (vers.Rows.Count > 0)
+            DataTable versions = GetData(company, "select Versao from Versao");
+            if (versions.Rows.Count > 0)
             {
-                var versString = SafeType<string>(vers.Rows[0]["Versao"]);
+                var versString = SafeType<string>(versions.Rows[0]["Versao"]);
                 // A "PS." prefix is removed before parsing, so "PS.7.90" and "7.90" compare the
                 // same way.
                 if (versString.StartsWith("PS.")) versString = versString.Remove(0, 3);

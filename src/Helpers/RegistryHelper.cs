@@ -264,7 +264,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Helpers
             return null;
         }
 
-        private static void AcessRuntimeConfig(string percursoPRIMAVERA, Primavera.Platform.Runtime.RuntimeConfiguration.EnumPlatformType platformType)
+        private static void AccessRuntimeConfig(string percursoPRIMAVERA, Primavera.Platform.Runtime.RuntimeConfiguration.EnumPlatformType platformType)
         {
             Primavera.Platform.Runtime.RuntimeConfiguration.ConfigurationFolder = percursoPRIMAVERA;
             var m = Primavera.Platform.Runtime.RuntimeConfiguration.Platform(platformType).Instance("DEFAULT").Module("ADM");

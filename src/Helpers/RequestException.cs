@@ -29,7 +29,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Helpers
 
             // Both bodies are read synchronously once, at construction, and read failures are
             // ignored.
-            loadResponse();
+            LoadResponse();
         }
 
         public override string Message
@@ -46,7 +46,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Helpers
             }
         }
 
-        private void loadResponse()
+        private void LoadResponse()
         {
             try
             {
