@@ -16,10 +16,9 @@ namespace Ixriren.HumanResources.GotoPayroll.Auth
     {
         private IWin32Window ParentWindow { get; }
         /// <summary>
-        /// The initializer's client is replaced at once by the constructor's own; Dispose sets
-        /// Client to null, after which HTTP calls cannot be made.
+        /// Dispose sets Client to null, after which HTTP calls cannot be made.
         /// </summary>
-        private HttpClient? Client { get; set; } = new HttpClient();
+        private HttpClient? Client { get; set; }
         internal TokenResponse? Token { get; set; }
 
         public Authentication(IWin32Window parentWindow)

@@ -23,7 +23,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Converters
             if (value == null || string.IsNullOrWhiteSpace(value.ToString())) return base.ConvertFrom(context, culture, value);
             // The property is looked up by name on the instance's runtime type; a property without
             // SourceAttribute converts normally.
-            var att = context?.Instance?.GetType().GetProperty(context.PropertyDescriptor.Name)?.GetCustomAttribute(typeof(SourceAttribute));
+            var att = context.Instance?.GetType().GetProperty(context.PropertyDescriptor.Name)?.GetCustomAttribute(typeof(SourceAttribute));
             if (att is not SourceAttribute s) return base.ConvertFrom(context, culture, value);
 
             // Text whose key is not in the source list turns into null, clearing the value. A

@@ -261,7 +261,6 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 {
                     var serializer = new XmlSerializer(typeof(Context));
                     mappData = (serializer.Deserialize(reader) as Context).MappData;
-                    reader.Close();
                 }
 
                 if (mappData != null)
@@ -292,7 +291,6 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 {
                     var serializer = new XmlSerializer(typeof(Context));
                     dataProcess = serializer.Deserialize(reader) as Context;
-                    reader.Close();
                 }
 
                 ConsoleHelper.WriteInformation($"Ficheiro de dados carregado com sucesso de: {dataFile}");

@@ -1,8 +1,5 @@
 using System.ComponentModel;
-using System.Data.SqlTypes;
 using Ixriren.HumanResources.GotoPayroll.Entities.Payroll;
-using System.Runtime.Remoting.Contexts;
-using System.Windows.Forms;
 
 namespace Ixriren.HumanResources.GotoPayroll.Engines
 {

@@ -159,7 +159,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
             }
             catch (Exception ex)
             {
-                this.WriteLine($"Ocorreu um erro durante a importação.");
+                this.WriteLine("Ocorreu um erro durante a importação.");
                 ConsoleHelper.WriteError(ex.ToString());
                 throw;
             }
@@ -238,7 +238,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 var endDate = plan.EndDate ?? plan.EstimatedEndDate;
                 // Adds the end date as yyyy-MM-dd to the query string, for example
                 // "&endDate=2020-06-30". With no end date the parameter is left out.
-                var endDateString = endDate == null ? string.Empty : $"&endDate={(plan.EndDate ?? plan.EstimatedEndDate).Value.ToString("yyyy-MM-dd")}";
+                var endDateString = endDate == null ? string.Empty : $"&endDate={endDate.Value.ToString("yyyy-MM-dd")}";
                 // An unknown contract type maps to 0, which leads to a normal renewal.
                 var nextType = ContractTypes.FirstOrDefault(e => e.ContractTypeKey == nextStage.ContractType)?.TypeContract ?? 0;
                 if (nextType == TypeContractEnumeration.Permanent)
@@ -567,7 +567,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         {
             if (_context.Data.BenefitAccountEntriesList == null || !contract.IsActive) return;
 
-            var entries = _context.Data.BenefitAccountEntriesList?.Where(e => e.Selected && e.ContractKey == contract.ContractKey);
+            var entries = _context.Data.BenefitAccountEntriesList.Where(e => e.Selected && e.ContractKey == contract.ContractKey);
             foreach (var entry in entries)
             {
                 await ImportBenefitAccountEntryAsync(entry, cancellation);
@@ -800,7 +800,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         {
             if (_context.Data.VocationalTrainingsList == null || !contract.IsActive) return;
 
-            var vocationalTrainings = _context.Data.VocationalTrainingsList?.Where(e => e.Selected && e.ContractKey == contract.ContractKey);
+            var vocationalTrainings = _context.Data.VocationalTrainingsList.Where(e => e.Selected && e.ContractKey == contract.ContractKey);
             foreach (var vocationalTraining in vocationalTrainings)
             {
                 await ImportVocationalTrainingAsync(vocationalTraining, cancellation);
@@ -849,7 +849,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         {
             if (_context.Data.DimensionSets == null || !_context.Parameters.ExportDimensionSets) return null;
 
-            var contractDimensions = _context.Data.DimensionSets?.Where(e => e.Selected && e.ContractKey == contract.ContractKey);
+            var contractDimensions = _context.Data.DimensionSets.Where(e => e.Selected && e.ContractKey == contract.ContractKey);
             var contractDimensionAllocation = new DimensionAllocation();
             foreach (var dimension in contractDimensions)
             {

@@ -878,7 +878,7 @@ ORDER BY Codigo");
 
             items.Clear();
             var result = GetEntityData(MappItemMapper, context, query, progressDispatcher, cancelObject).ToList();
-            if (result != null && result.Count > 0)
+            if (result.Count > 0)
             {
                 foreach (var item in result)
                 {

@@ -197,7 +197,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
                 ConsoleHelper.WriteError("Erro ao ligar ao ERP PRIMAVERA: " + ex.Message);
                 // "throw ex" restarts the stack trace at this line; the original trace survives
                 // only in what the caller logs.
-                throw ex;
+                throw;
             }
         }
 
@@ -274,7 +274,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
             catch (Exception e)
             {
                 ConsoleHelper.WriteError("Erro ao carregar empresas: " + e.Message);
-                throw e;
+                throw;
             }
         }
 

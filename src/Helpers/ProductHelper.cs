@@ -24,21 +24,17 @@ namespace Ixriren.HumanResources.GotoPayroll.Helpers
 
         }
         /// <summary>
-        /// The list is never null, so the check always passes. As an iterator, nothing runs until
-        /// enumerated.
+        /// As an iterator, nothing runs until enumerated.
         /// </summary>
         public static IEnumerable<ProductDto> GetProducts()
         {
             List<ProductDto> list = new List<ProductDto>();
 
-            list.AddRange(Engines.EngineV10.GetSupportedProducts().ToList());
+            list.AddRange(Engines.EngineV10.GetSupportedProducts());
 
-            if (list != null)
+            foreach (var p in list)
             {
-                foreach (var p in list)
-                {
-                    yield return p;
-                }
+                yield return p;
             }
         }
 

@@ -39,10 +39,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Helpers
         public static RegistryKey PrimaveraKey(int ErpVersion, Entities.Enums.LinhaProdutos linha = Entities.Enums.LinhaProdutos.lpProfissional)
         {
             RegistryKey registry = Registry.LocalMachine;
-            var product = string.Empty;
+            var product = GetProduct(linha);
             var path = string.Empty;
-
-            product = GetProduct(linha);
 
             if (Environment.Is64BitOperatingSystem)
             {

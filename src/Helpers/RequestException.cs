@@ -82,7 +82,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Helpers
                     if (serializedResults != null)
                     {
 
-                        return $"{string.Join($"{System.Environment.NewLine}\t", serializedResults.Select(e => e.message))}";
+                        return string.Join($"{System.Environment.NewLine}\t", serializedResults.Select(e => e.message));
                     }
                 }
                 // A non-JSON body is returned verbatim as the message.
@@ -104,7 +104,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Helpers
 
             try
             {
-                stringBuilder.AppendLine($"{Message}");
+                stringBuilder.AppendLine(Message);
                 stringBuilder.AppendLine($"Endpoint:\t{Endpoint}");
                 stringBuilder.AppendLine($"StatusCode:\t{((int)StatusCode)} - {HttpResponse.ReasonPhrase}");
                 // The literal "null" appears when null content is serialized, so it is skipped as

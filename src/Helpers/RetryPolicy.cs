@@ -101,7 +101,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Helpers
                         throw;
                     }
                     var delay = TimeSpan.FromSeconds(5);
-                    ConsoleHelper.WriteWarning($"RetryPolicy: Action raised transient exception. Retrying in {delay.ToString()} sec...");
+                    ConsoleHelper.WriteWarning($"RetryPolicy: Action raised transient exception. Retrying in {delay} sec...");
 
                     // This blocks the calling thread for the fixed 5 seconds instead of awaiting.
                     Task.Delay(delay).Wait();
