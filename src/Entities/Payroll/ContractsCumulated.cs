@@ -356,37 +356,37 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 
       // Grouped on the contract's company and key; an item without a contract groups on a null
       // company and its stored key.
-      foreach (var group in items.GroupBy(e => new {e.Company, Year = e.Year, ContractKey = e.ContractKey, EarningNature = e.EarningNature, Deduction = e.Deduction}))
+      foreach (var group in items.GroupBy(e => new {e.Company, e.Year, e.ContractKey, e.EarningNature, e.Deduction}))
       {
-        ContractsCumulated c1 = null;
-        int i1 = 0;
+        ContractsCumulated merged = null;
+        int index = 0;
 
         // A single item goes into the result as it is, with its own contract; only merged groups
         // get a clone tied to the given contract.
         if (group.Count() > 1)
         {
-          foreach (var items1 in group)
+          foreach (var item in group)
           {
-            if (i1 == 0)
+            if (index == 0)
             {
               // The first item is cloned so that summing into it leaves the source items
               // unchanged. With values 10 and 15 for the same key, the clone ends with 25 and both
               // originals keep their own amounts.
-              result.Add(c1 = items1.DeepClone());
+              result.Add(merged = item.DeepClone());
               // Binds the merged clone to the contract given here, replacing the one it came from.
-              c1.Contract = contract;
+              merged.Contract = contract;
                   
-              i1++;
+              index++;
               continue;
             }
 
             // Only the five money values are summed; Currency, Imported and Selected come from the
             // first item, and BaseValue follows from the summed parts.
-            c1.CompanyValue += items1.CompanyValue;
-            c1.EmployeeValue += items1.EmployeeValue;
-            c1.ExemptValue += items1.ExemptValue;
-            c1.FreeValue += items1.FreeValue;
-            c1.SubjectValue += items1.SubjectValue;
+            merged.CompanyValue += item.CompanyValue;
+            merged.EmployeeValue += item.EmployeeValue;
+            merged.ExemptValue += item.ExemptValue;
+            merged.FreeValue += item.FreeValue;
+            merged.SubjectValue += item.SubjectValue;
           }
           continue;
         }

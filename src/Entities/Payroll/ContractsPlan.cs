@@ -33,7 +33,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
                     PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Selected"));
                     // Only selecting pulls the parent along; deselecting a line leaves the
                     // contract selected, since other lines of it may still be selected.
-                    if ((AppConfiguration.Environment.AutoSelectDependencies) && (value) && (Contract != null) && !Contract.Selected)
+                    if (AppConfiguration.Environment.AutoSelectDependencies && value && Contract != null && !Contract.Selected)
                     {
                         Contract.Selected = true;
                     }
@@ -270,7 +270,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
                 {
                     // The lambda reads value, the contract captured at assignment, not the current
                     // Contract property.
-                    if ((AppConfiguration.Environment.AutoSelectDependencies) && (e.PropertyName == "Selected"))
+                    if (AppConfiguration.Environment.AutoSelectDependencies && e.PropertyName == "Selected")
                     {
                         // Unlike the line's own cascade this mirrors both ways: deselecting the
                         // contract deselects every line attached to it.

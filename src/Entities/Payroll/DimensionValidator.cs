@@ -13,43 +13,43 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
     public class DimensionValidator
     {
         /// <summary>
-        /// Item must be a DimensionSetData; any other type makes dimensionSetObj null and the first
+        /// Item must be a DimensionSetData; any other type makes dimensionSet null and the first
         /// applicable check throws. Returns an empty builder when nothing fails.
         /// </summary>
         public static async Task<StringBuilder> ValidateCore<T>(Context _context, string itemDescription, T item)
         {
-            StringBuilder sbValidations = new StringBuilder();
+            StringBuilder validations = new StringBuilder();
 
-            var dimensionSetObj = item as DimensionSetData;
+            var dimensionSet = item as DimensionSetData;
 
 
             // A dimension is only checked when a mapping name is configured for it and the record
             // has a code; an empty resolved value then means the code was not found.
             if (!string.IsNullOrWhiteSpace(_context.Parameters.OtherMappings.CentroCusto))
-                if (!string.IsNullOrWhiteSpace(dimensionSetObj.CodigoCentroCusto))
+                if (!string.IsNullOrWhiteSpace(dimensionSet.CodigoCentroCusto))
 
-                    if (string.IsNullOrWhiteSpace(dimensionSetObj.CentroCusto))
+                    if (string.IsNullOrWhiteSpace(dimensionSet.CentroCusto))
                     {
-                        sbValidations.AppendLine(string.Format("{0}: O valor '{1}' não existe na dimensão '{2}'", itemDescription, dimensionSetObj.CodigoCentroCusto, _context.Parameters.OtherMappings.CentroCusto));
+                        validations.AppendLine(string.Format("{0}: O valor '{1}' não existe na dimensão '{2}'", itemDescription, dimensionSet.CodigoCentroCusto, _context.Parameters.OtherMappings.CentroCusto));
                     }
 
             if (!string.IsNullOrWhiteSpace(_context.Parameters.OtherMappings.PlanoFuncional))
-                if (!string.IsNullOrWhiteSpace(dimensionSetObj.CodigoPlanoFuncional))
+                if (!string.IsNullOrWhiteSpace(dimensionSet.CodigoPlanoFuncional))
 
-                    if (string.IsNullOrWhiteSpace(dimensionSetObj.PlanoFuncional))
+                    if (string.IsNullOrWhiteSpace(dimensionSet.PlanoFuncional))
                     {
-                        sbValidations.AppendLine(string.Format("{0}: O valor '{1}' não existe na dimensão '{2}'", itemDescription, dimensionSetObj.CodigoPlanoFuncional, _context.Parameters.OtherMappings.PlanoFuncional));
+                        validations.AppendLine(string.Format("{0}: O valor '{1}' não existe na dimensão '{2}'", itemDescription, dimensionSet.CodigoPlanoFuncional, _context.Parameters.OtherMappings.PlanoFuncional));
                     }
 
             if (!string.IsNullOrWhiteSpace(_context.Parameters.OtherMappings.Analitica))
-                if (!string.IsNullOrWhiteSpace(dimensionSetObj.CodigoAnalitica))
+                if (!string.IsNullOrWhiteSpace(dimensionSet.CodigoAnalitica))
 
-                    if (string.IsNullOrWhiteSpace(dimensionSetObj.Analitica))
+                    if (string.IsNullOrWhiteSpace(dimensionSet.Analitica))
                     {
-                        sbValidations.AppendLine(string.Format("{0}: O valor '{1}' não existe na dimensão '{2}'", itemDescription, dimensionSetObj.CodigoAnalitica, _context.Parameters.OtherMappings.Analitica));
+                        validations.AppendLine(string.Format("{0}: O valor '{1}' não existe na dimensão '{2}'", itemDescription, dimensionSet.CodigoAnalitica, _context.Parameters.OtherMappings.Analitica));
                     }
 
-            return sbValidations;
+            return validations;
 
         }
 

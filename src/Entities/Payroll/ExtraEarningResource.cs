@@ -41,7 +41,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
                     // Selecting a row also selects its contract when dependencies are
                     // auto-selected, so the earning is never sent without its contract. Clearing
                     // the row leaves the contract as it is.
-                    if (AppConfiguration.Environment.AutoSelectDependencies & value && Contract != null && !Contract.Selected)
+                    if (AppConfiguration.Environment.AutoSelectDependencies && value && Contract != null && !Contract.Selected)
                     {
                         Contract.Selected = true;
                     }

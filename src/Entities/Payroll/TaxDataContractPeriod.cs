@@ -46,7 +46,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 
                     // Selecting this row also selects its contract when dependencies are
                     // auto-selected. Clearing the row leaves the contract as it is.
-                    if (AppConfiguration.Environment.AutoSelectDependencies & value && Contract != null && !Contract.Selected) { Contract.Selected = true; }
+                    if (AppConfiguration.Environment.AutoSelectDependencies && value && Contract != null && !Contract.Selected) { Contract.Selected = true; }
                 }
             }
         }

@@ -56,7 +56,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 		private PropertyChangedEventHandler _contractChanged;
 		private bool _imported;
 		private string _innerContractKey;
-		private string _tainingArea;
+		private string _trainingArea;
 		private string _trainingInitiative;
 		private string _trainingSchedule;
 		private string _trainingType;
@@ -165,12 +165,12 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
 		[JsonProperty("trainingArea")]
 		public string TrainingArea
 		{
-			get => _tainingArea;
+			get => _trainingArea;
 			// Only the result of GetKey is stored, so reading back may not give the assigned text;
 			// a null value depends on how GetKey handles null.
 			set
 			{
-				_tainingArea = value.GetKey();
+				_trainingArea = value.GetKey();
 				RaisePropertyChanged(nameof(TrainingArea));
 			}
 		}
