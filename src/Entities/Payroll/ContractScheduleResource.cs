@@ -175,7 +175,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
                 // Clamps the start to the contract's hiring date: a schedule starting 2020-01-01
                 // on a contract hired 2020-03-01 reports 2020-03-01. With no contract the stored
                 // date is returned, and with neither the start stays empty.
-                return (_startDate.GetValueOrDefault(_contract?.HiringDate ?? default(DateTime)) < _contract?.HiringDate) ? new DateTime?(_contract.HiringDate) : _startDate;
+                return (_startDate.GetValueOrDefault(_contract?.HiringDate ?? default(DateTime)) < _contract?.HiringDate) ? _contract.HiringDate : _startDate;
             }
 
             set
