@@ -95,8 +95,6 @@ namespace Ixriren.HumanResources.GotoPayroll.Entities.Payroll
         private bool _imported;
         private Contract _contract;
         private PropertyChangedEventHandler _contractChanged;
-        private DateTime? _startDate;
-        private string _dimensionAllocation;
         private string _innerContractKey;
         private string _contractDimensionKey;
         /// <summary>
