@@ -88,7 +88,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Engines
         }
 
         ///<inheritdoc/>
-        public static new IEnumerable<ProductDto> GetSupportedProducts()
+        public static IEnumerable<ProductDto> GetSupportedProducts()
         {
             // At most one product is yielded: Executive wins over Professional, which wins over
             // Evolution, even when several lines are installed.
