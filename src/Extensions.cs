@@ -185,9 +185,8 @@ namespace Ixriren.HumanResources.GotoPayroll
             double inverso = Math.Pow(10, -NCasas);
 
             double scaled = Valor * fator + 0.5;
-            Valor = Math.Floor(scaled) * inverso;
-
             double whole = Math.Floor(scaled);
+            Valor = whole * inverso;
 
             // A fraction within 0.001 of the next whole number counts as reaching it, which
             // absorbs floating point error in Valor * fator.

@@ -26,9 +26,10 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
         /// </summary>
         public static Dictionary<string, AbsenceTypeResource> AbsenceTypes { get; set; } = new Dictionary<string, AbsenceTypeResource>();
 
+        private const int FullPercentage = 100;
+
         public static async Task<StringBuilder> ValidateCore<T>(Context _context, string itemDescription, T item) where T : AbsenceResource
         {
-            int fullPercentage = 100;
             StringBuilder builder = new StringBuilder();
             AbsenceTypeResource absenceTypeResource;
             try
@@ -89,8 +90,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                         builder.AppendLine($"{itemDescription}: A data de início deve ser igual à data de fim para ausências em horas."); 
                     }
 
-                    // The percentage may be unset, 0 or fullPercentage.
-                    if(item.Percentage.GetValueOrDefault() != 0 && item.Percentage != fullPercentage)
+                    // The percentage may be unset, 0 or FullPercentage.
+                    if(item.Percentage.GetValueOrDefault() != 0 && item.Percentage != FullPercentage)
                     {
                         builder.AppendLine($"{itemDescription}: A percentagem é inválida para ausências em horas."); 
                     }
@@ -126,7 +127,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                         builder.AppendLine($"{itemDescription}: A data de início deve ser igual à data de fim para ausências em meios dias."); 
                     }
 
-                    if (item.Percentage.GetValueOrDefault() != 0 && item.Percentage != fullPercentage)
+                    if (item.Percentage.GetValueOrDefault() != 0 && item.Percentage != FullPercentage)
                     {
                         builder.AppendLine($"{itemDescription}: A percentagem é inválida para ausências em meios dias."); 
                     }
@@ -134,8 +135,8 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                     break;
             }
 
-            // A percentage above fullPercentage is rejected for every unit.
-            if (item.Percentage > fullPercentage)
+            // A percentage above FullPercentage is rejected for every unit.
+            if (item.Percentage > FullPercentage)
             {
                 builder.AppendLine($"{itemDescription}: A percentagem é inválida, deve ser corrigida antes de importar.");
             }
@@ -149,7 +150,6 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
         /// </summary>
         internal static void Fix<T>(BindingList<T> items) where T : AbsenceResource
         {
-            int fullPercentage = 100;
             foreach (T item in items)
             {
                 if (!item.Selected)
@@ -164,7 +164,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
 
                     case UnitEnumeration.Hours:
                         item.EndDate = item.StartDate;
-                        item.Percentage = fullPercentage;
+                        item.Percentage = FullPercentage;
                         continue;
 
                     case UnitEnumeration.Days:
@@ -185,7 +185,7 @@ namespace Ixriren.HumanResources.GotoPayroll.Attributes
                     case UnitEnumeration.HalfDays:
                         item.Duration = 0.5M;
                         item.EndDate = item.StartDate;
-                        item.Percentage = fullPercentage;
+                        item.Percentage = FullPercentage;
                         continue;
                 }
             }
